@@ -549,8 +549,7 @@ public class Game : MonoBehaviour {
         {
             m = new GameObject();
             m.name = "logo_move";
-            GUITexture moveLGUIT = m.AddComponent<GUITexture>();
-            moveLGUIT.texture = moveAction;
+            m.AddComponent<GUITexture>().texture = moveAction;
 
             m.transform.localScale = new Vector3( 0.15f * GlobalInformation.ratio, 0.15f, 1);
         }
@@ -560,8 +559,7 @@ public class Game : MonoBehaviour {
         {
             a = new GameObject();
             a.name = "logo_attack";
-            GUITexture attackLGUIT = a.AddComponent<GUITexture>();
-            attackLGUIT.texture = attackAction;
+            a.AddComponent<GUITexture>().texture = attackAction;
 
             a.transform.localScale = new Vector3(0.15f * GlobalInformation.ratio, 0.15f, 1);
         }
