@@ -57,4 +57,49 @@ public abstract class Play
     {
         Do("mouse " + x + " " + (Screen.height - y), "click");
     }
+
+    protected void EndTurn()
+    {
+        ClickGui(512, 70);
+    }
+
+    /// <summary>Selects the unit, then clicks its move (1) or attack (2) icon.</summary>
+    protected void Act(GameObject unit, int action)
+    {
+        Click(unit);
+        Do("wait 0.1");
+        ClickGui(action == 1 ? 256 : 768, 460.8f);
+        Do("wait 0.1");
+    }
+
+    protected static GUITexture Shown(string texture)
+    {
+        return Object.FindObjectsOfType<GUITexture>().FirstOrDefault(t => t.enabled && t.texture && t.texture.name == texture);
+    }
+
+    protected void PointAt(GUITexture t)
+    {
+        Do("mouse " + t.transform.position.x * Screen.width + " " + t.transform.position.y * Screen.height);
+    }
+
+    /// <summary>The knight's three slashes: click the ring once it has closed, drag, release.</summary>
+    protected void Slash()
+    {
+        for (int i = 0; i < 3; i++)
+        {
+            Do("wait 0.9");
+            GUITexture ring = Object.FindObjectsOfType<GUITexture>().First(t => t.enabled && t.texture.name == "circle" && t.transform.localScale.y < 0.2f);
+            PointAt(ring);
+            Do("down", "wait 0.1");
+            PointAt(Shown("circleFull"));
+            Do("up", "wait 0.6");
+        }
+    }
+
+    protected int Actions { get { return Object.FindObjectOfType<Game>().actionPoints; } }
+
+    protected bool Logged(string line)
+    {
+        return Engine.Logs.Contains(line);
+    }
 }

@@ -1,0 +1,97 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class GameTests : Play
+{
+    static bool Shows(string text)
+    {
+        return Engine.Drawn.Any(d => d.EndsWith(text));
+    }
+
+    [Fact]
+    public void MenuOpensTheFortressOnlyAfterTheTutorial()
+    {
+        Start("menu");
+        Do("mouse 200 438");
+        Assert.True(Shows("You don't have a fortress yet!"));
+        Do("click");
+        Assert.Equal("menu", Engine.Level);
+        Do("key T");
+        Assert.True(Knight_TUTO.tuto && Game_TUTO.tuto);
+        Do("mouse 200 518");
+        Assert.True(Shows("You already attack a fortress today!"));
+        Do("click");
+        Assert.Equal("menu", Engine.Level);
+        Do("key R");
+        Assert.Single(Object.FindObjectsOfType<MainMenu>());
+        Assert.False(Object.FindObjectOfType<MainMenu>().tutoDone);
+        Do("mouse 200 518", "click");
+        Assert.Equal("tuto", Engine.Level);
+        Assert.Contains("level tuto", output.ToString());
+        Start("menu");
+        Do("mouse 200 129", "click");
+        Assert.True(Engine.Quit);
+    }
+
+    [Fact]
+    public void TutorialGuidesTheFirstTurnAndEndsOnTheMenu()
+    {
+        Start("menu");
+        Do("mouse 200 518", "click", "wait 0.5");
+        Assert.True(Shows("Select a unit and tap inside the spawn to place it. Once you have finished, press 'End Turn'."));
+        Assert.Equal(Color.green, TileAt(5, 0).GetComponent<MeshRenderer>().material.color);
+        GameObject knight = Find("Knight_TUTO(Clone)");
+        Click(knight);
+        Click(TileAt(5, 0));
+        Do("wait 0.2");
+        EndTurn();
+        Do("wait 0.5");
+        Assert.Same(TileAt(5, 0), knight.GetComponent<Unit>().tile);
+        Assert.True(Shows("Select an enemy to see its range."));
+        Act(knight, 2);
+        Assert.Equal(3, Actions);
+        Click(Find("EnemyKnight"));
+        Do("wait 0.1");
+        Assert.True(Shows("Look, an enemy is low life! Select a Knight, move near him and attack it."));
+        Do("click");
+        Act(knight, 1);
+        Click(TileAt(4, 2));
+        Do("wait 1");
+        Act(knight, 2);
+        Click(TileAt(4, 3));
+        Slash();
+        Do("wait 0.3");
+        Assert.True(Shows("Kill all the enemies to capture the fortress! Click to continue"));
+        Do("click", "wait 1.5");
+        Assert.False(Find("EnemyKnight").GetComponent<Unit>() && Game.allUnits.Contains(Find("EnemyKnight")));
+        Act(Find("Archer_TUTO(Clone)"), 1);
+        Click(TileAt(3, 1));
+        Do("wait 4");
+        Assert.True(Game_TUTO.tuto);
+        Do("wait 12");
+        Assert.Equal(3, Actions);
+        Find("EnemyArcher").GetComponent<Unit>().life = 0;
+        Do("wait 1.5");
+        EndTurn();
+        Do("wait 3");
+        Assert.True(Find("BackupKnight").activeSelf);
+        Assert.True(Shows("We've made it to the fortress! Enemies got backup."));
+        Do("wait 8");
+        Assert.True(Shows("Don't worry, some prisonners in the fortress join your side!"));
+        Assert.Contains(Find("Prisoner"), Game.allUnits);
+        Do("wait 11");
+        foreach (GameObject enemy in Game.allUnits.Where(u => u.GetComponent<Unit>().team == Unit.Team.enemy))
+        {
+            enemy.GetComponent<Unit>().TakeDamage(10);
+        }
+        Do("wait 1.5");
+        EndTurn();
+        Do("wait 3");
+        MainMenu menu = Object.FindObjectOfType<MainMenu>();
+        Assert.True(menu.showMenu && menu.tutoDone);
+        Do("mouse 200 438", "click");
+        Assert.Equal("pimp", Engine.Level);
+    }
+}
