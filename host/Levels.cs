@@ -45,9 +45,10 @@ public static class Levels
     static void Pimp()
     {
         Game_Pimp game = Field<Game_Pimp>(new string[] { "1;7", "3;7", "5;7", "7;7", "2;6", "4;6", "6;6", "8;6" });
-        Place(UnitPrefab(typeof(Knight), Unit.Team.player), "3;1", "Knight");
-        Place(UnitPrefab(typeof(Archer), Unit.Team.player), "5;0", "Archer");
-        Place(UnitPrefab(typeof(Assassin), Unit.Team.player), "6;1", "Assassin");
+        // The player's units wait disabled until PlaceElements has them where they stand.
+        Place(UnitPrefab(typeof(Knight), Unit.Team.player), "3;1", "Knight").GetComponent<Unit>().enabled = false;
+        Place(UnitPrefab(typeof(Archer), Unit.Team.player), "5;0", "Archer").GetComponent<Unit>().enabled = false;
+        Place(UnitPrefab(typeof(Assassin), Unit.Team.player), "6;1", "Assassin").GetComponent<Unit>().enabled = false;
         Type[] waves = { typeof(Knight), typeof(Archer), typeof(Assassin), typeof(Knight), typeof(Archer), typeof(Assassin), typeof(Knight), typeof(Knight) };
         for (int i = 0; i < waves.Length; i++)
         {

@@ -12,6 +12,8 @@ public class Game_Pimp : Game
     public Texture2D buttonTest;
     public int spawnIndex = 0;
     public List<int> spawnI = new List<int>();
+    // The spawn-zone tiles, gathered by the first Spawn and kept for the later waves.
+    List<Tile> spawnT = new List<Tile>();
     void Start()
     {
         GetUnits();
@@ -232,7 +234,6 @@ public class Game_Pimp : Game
     /// </summary>
     IEnumerator Spawn()
     {
-        List<Tile> spawnT = new List<Tile>();
         List<Tile> allT = new List<Tile>();
         allT = Grid.listTiles.Values.ToList<Tile>();
         int chargeBefore = 0;
@@ -267,8 +268,7 @@ public class Game_Pimp : Game
         }
         foreach (Tile t in spawnT)
         {
-            // Spawn zones are cleared after use, so a later wave finds no spawnZone tiles unless
-            // they are reset.
+            // Spawn zones are cleared after use; later waves find their tiles still in spawnT.
             t.tile = Tile.onTile.none;
         }
         foreach (GameObject o in spawned)

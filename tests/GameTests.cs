@@ -94,4 +94,83 @@ public class GameTests : Play
         Do("mouse 200 438", "click");
         Assert.Equal("pimp", Engine.Level);
     }
+
+    [Fact]
+    public void FortressIsSetUpThenHoldsFourWaves()
+    {
+        Start("menu");
+        Do("key T", "mouse 200 438", "click", "wait 0.5");
+        Assert.Equal("pimp", Engine.Level);
+        Assert.True(Shows("You can move obstacles and units in order to prepare the defense of your fortress!"));
+        Do("wait 8");
+        GameObject rock = Find("Rock");
+        Tile from = rock.GetComponent<Obstacle>().tile;
+        Click(rock);
+        Click(TileAt(1, 2));
+        Do("wait 0.2");
+        Assert.Same(TileAt(1, 2), rock.GetComponent<Obstacle>().tile);
+        Assert.Equal(Tile.onTile.obstacle, TileAt(1, 2).tile);
+        Assert.Equal(Tile.onTile.none, from.tile);
+        GameObject knight = Find("Knight");
+        Click(knight);
+        Click(TileAt(2, 2));
+        EndTurn();
+        Do("wait 0.5");
+        Assert.Same(TileAt(2, 2), knight.GetComponent<Unit>().tile);
+        for (int wave = 0; wave < 4; wave++)
+        {
+            Assert.Equal(2, Team(Unit.Team.enemy).Count);
+            WaitForPlayerTurn();
+            foreach (GameObject enemy in Team(Unit.Team.enemy))
+            {
+                enemy.GetComponent<Unit>().TakeDamage(10);
+            }
+            Do("wait 1.5");
+            EndTurn();
+            Do("wait 2.5");
+        }
+        Assert.True(Object.FindObjectOfType<MainMenu>().showMenu);
+        Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
+    public void BattleIsPlayedTurnByTurnUntilAWinner()
+    {
+        Start("battle");
+        Do("wait 0.2");
+        Click(Find("Knight(Clone)"));
+        Click(TileAt(2, 0));
+        Click(TileAt(4, 1));
+        Do("wait 0.2");
+        EndTurn();
+        Do("wait 0.5");
+        Assert.True(Shows("(1) PLAYER TURN: 3"));
+        GameObject assassin = Find("Assassin(Clone)");
+        Act(assassin, 1);
+        Click(TileAt(8, 0));
+        Do("wait 2");
+        Assert.Equal(2, Actions);
+        Assert.False(assassin.GetComponent<Unit>().canMove);
+        EndTurn();
+        Do("wait 3");
+        Assert.Equal("ENEMY", Object.FindObjectOfType<Game>().whoTurn);
+        Assert.Contains("enemyturn", Engine.Logs);
+        WaitForPlayerTurn();
+        Assert.Equal(3, Actions);
+        Assert.True(assassin.GetComponent<Unit>().canMove);
+        foreach (GameObject enemy in Team(Unit.Team.enemy))
+        {
+            enemy.GetComponent<Unit>().TakeDamage(10);
+        }
+        Do("wait 1.5");
+        EndTurn();
+        Do("wait 2.5");
+        Assert.Contains("PLAYER WIN!", Engine.Logs);
+        foreach (GameObject unit in Team(Unit.Team.player))
+        {
+            unit.GetComponent<Unit>().TakeDamage(10);
+        }
+        Do("wait 20");
+        Assert.Contains("PLAYER LOSE!", Engine.Logs);
+    }
 }

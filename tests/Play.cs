@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
@@ -63,11 +65,11 @@ public abstract class Play
         ClickGui(512, 70);
     }
 
-    /// <summary>Selects the unit, then clicks its move (1) or attack (2) icon.</summary>
+    /// <summary>Selects the unit, lets the camera glide to it, then clicks its move (1) or attack (2) icon.</summary>
     protected void Act(GameObject unit, int action)
     {
         Click(unit);
-        Do("wait 0.1");
+        Do("wait 2");
         ClickGui(action == 1 ? 256 : 768, 460.8f);
         Do("wait 0.1");
     }
@@ -101,5 +103,20 @@ public abstract class Play
     protected bool Logged(string line)
     {
         return Engine.Logs.Contains(line);
+    }
+
+    /// <summary>Lets the game run until the player's End Turn button shows.</summary>
+    protected void WaitForPlayerTurn()
+    {
+        for (int i = 0; i < 120 && !(Shown("buttonEndTurn") && Object.FindObjectOfType<Game>().whoTurn == "PLAYER"); i++)
+        {
+            Do("wait 0.5");
+        }
+        Assert.NotNull(Shown("buttonEndTurn"));
+    }
+
+    protected static List<GameObject> Team(Unit.Team team)
+    {
+        return Game.allUnits.Where(u => u.GetComponent<Unit>().team == team).ToList();
     }
 }
