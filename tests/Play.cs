@@ -13,6 +13,15 @@ public abstract class Play
 {
     protected StringWriter output = new StringWriter();
 
+    /// <summary>The battle level with the spawned units left where they came.</summary>
+    protected void Battle()
+    {
+        Start("battle");
+        Do("wait 0.2");
+        EndTurn();
+        Do("wait 0.5");
+    }
+
     protected void Start(string level)
     {
         Game_TUTO.tuto = Knight_TUTO.tuto = Archer_TUTO.tuto = Assassin_TUTO.tuto = false;
@@ -84,14 +93,25 @@ public abstract class Play
         Do("mouse " + t.transform.position.x * Screen.width + " " + t.transform.position.y * Screen.height);
     }
 
-    /// <summary>The knight's three slashes: click the ring once it has closed, drag, release.</summary>
-    protected void Slash()
+    /// <summary>
+    /// The knight's three slashes: click the ring as it closes (or not at all when late), drag
+    /// to the second circle and release.
+    /// </summary>
+    protected void Slash(bool late = false)
     {
         for (int i = 0; i < 3; i++)
         {
-            Do("wait 0.9");
-            GUITexture ring = Object.FindObjectsOfType<GUITexture>().First(t => t.enabled && t.texture.name == "circle" && t.transform.localScale.y < 0.2f);
-            PointAt(ring);
+            Do("wait 0.1");
+            List<GUITexture> circles = Object.FindObjectsOfType<GUITexture>().Where(t => t.enabled && t.texture.name == "circle").ToList();
+            while (!late && circles[1].transform.localScale.y > 0.11f)
+            {
+                Do("wait 0.03");
+            }
+            if (late)
+            {
+                Do("wait 1.3");
+            }
+            PointAt(circles[0]);
             Do("down", "wait 0.1");
             PointAt(Shown("circleFull"));
             Do("up", "wait 0.6");
