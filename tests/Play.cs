@@ -103,7 +103,7 @@ public abstract class Play
         {
             Do("wait 0.1");
             List<GUITexture> circles = Object.FindObjectsOfType<GUITexture>().Where(t => t.enabled && t.texture.name == "circle").ToList();
-            while (!late && circles[1].transform.localScale.y > 0.11f)
+            for (int frame = 0; frame < 40 && !late && circles[1].transform.localScale.y > 0.11f; frame++)
             {
                 Do("wait 0.03");
             }
