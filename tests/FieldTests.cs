@@ -32,7 +32,6 @@ public class FieldTests : Play
         Click(knight);
         Do("wait 3");
         Assert.False(CameraMove.moveTarget);
-        Vector3 target = Camera.GetComponent<CameraMove>().center;
         Camera.GetComponent<CameraMove>().SendMessage("GetCenter");
         Assert.True(Vector3.Distance(knight.transform.position, Camera.GetComponent<CameraMove>().center) < 5);
     }

@@ -96,6 +96,24 @@ public class GameTests : Play
     }
 
     [Fact]
+    public void LosingTheTutorialBringsTheMenuBack()
+    {
+        Start("menu");
+        Do("mouse 200 518", "click", "key T", "wait 0.5");
+        EndTurn();
+        WaitForPlayerTurn();
+        foreach (GameObject unit in Team(Unit.Team.player))
+        {
+            unit.GetComponent<Unit>().TakeDamage(10);
+        }
+        Do("wait 1.5");
+        EndTurn();
+        Do("wait 2.5");
+        Assert.True(Object.FindObjectOfType<MainMenu>().showMenu);
+        Assert.Contains("PLAYER LOSE!", Engine.Logs);
+    }
+
+    [Fact]
     public void FortressIsSetUpThenHoldsFourWaves()
     {
         Start("menu");
