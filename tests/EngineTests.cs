@@ -6,11 +6,6 @@ using Xunit;
 
 public class EngineTests : Play
 {
-    static bool Shows(string text)
-    {
-        return Engine.Drawn.Any(d => d.EndsWith(text));
-    }
-
     [Fact]
     public void TimedMessageLastsItsTimeAndUntimedOneUntilCleared()
     {

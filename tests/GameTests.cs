@@ -5,11 +5,6 @@ using Object = UnityEngine.Object;
 
 public class GameTests : Play
 {
-    static bool Shows(string text)
-    {
-        return Engine.Drawn.Any(d => d.EndsWith(text));
-    }
-
     [Fact]
     public void MenuOpensTheFortressOnlyAfterTheTutorial()
     {

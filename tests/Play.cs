@@ -120,9 +120,9 @@ public abstract class Play
 
     protected int Actions { get { return Object.FindObjectOfType<Game>().actionPoints; } }
 
-    protected bool Logged(string line)
+    protected static bool Shows(string text)
     {
-        return Engine.Logs.Contains(line);
+        return Engine.Drawn.Any(d => d.EndsWith(text));
     }
 
     /// <summary>Lets the game run until the player's End Turn button shows.</summary>
