@@ -12,6 +12,7 @@ public static class Program
 {
     public static TextWriter Output = Console.Out;
     static int logsShown;
+    static int loadsShown;
     static string gui = string.Empty;
 
     public static void Main(string[] args)
@@ -28,9 +29,11 @@ public static class Program
     {
         Engine.Reset();
         logsShown = 0;
+        loadsShown = 0;
         gui = string.Empty;
         Levels.Register();
         Engine.LoadLevel(level);
+        ShowLoad();
         Frames(1);
     }
 
@@ -87,30 +90,34 @@ public static class Program
 
     static void Frames(int count)
     {
-        string level = Engine.Level;
         for (int i = 0; i < count && !Engine.Quit; i++)
         {
             Engine.Frame();
-            if (Engine.Level != level)
-            {
-                level = Engine.Level;
-                Output.WriteLine("level " + level);
-            }
             foreach (string log in Engine.Logs.Skip(logsShown))
             {
                 Output.WriteLine("log " + log);
             }
             logsShown = Engine.Logs.Count;
+            ShowLoad();
             string now = string.Join(Environment.NewLine, Engine.Drawn.Select(d => "gui " + d));
             if (now != gui)
             {
                 gui = now;
                 Output.WriteLine(now.Length == 0 ? "gui cleared" : now);
             }
+            if (Engine.Quit)
+            {
+                Output.WriteLine("quit");
+            }
         }
-        if (Engine.Quit)
+    }
+
+    static void ShowLoad()
+    {
+        if (Engine.Loads != loadsShown)
         {
-            Output.WriteLine("quit");
+            loadsShown = Engine.Loads;
+            Output.WriteLine("level " + Engine.Level);
         }
     }
 

@@ -18,7 +18,7 @@ public class AI_Enemy : MonoBehaviour
 	/// <summary>
 	/// Runs the computer side's turn as a coroutine. Each pass picks one remaining enemy at random,
 	/// tries attack, then move+attack, then a move toward the nearest player, and removes it once
-	/// it has acted. The loop ends when action points reach 0 or no enemy is left.
+	/// it has acted. The loop ends when action points reach 0 or no enemy or no player unit is left.
 	/// </summary>
 	public IEnumerator GetSolutions()
 	{
@@ -68,6 +68,10 @@ public class AI_Enemy : MonoBehaviour
 				{
 					player.Add(u);
 				}
+			}
+			if(player.Count == 0)
+			{
+				break;
 			}
 			
 			//Check if enemy can attack or move/attack or move

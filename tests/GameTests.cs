@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -24,10 +25,11 @@ public class GameTests : Play
         Assert.False(Object.FindObjectOfType<MainMenu>().tutoDone);
         Do("mouse 200 518", "click");
         Assert.Equal("tuto", Engine.Level);
-        Assert.Contains("level tuto", output.ToString());
         Start("menu");
-        Do("mouse 200 129", "click");
+        Do("mouse 200 129", "click", "click");
         Assert.True(Engine.Quit);
+        string[] shown = output.ToString().Split(Environment.NewLine).Where(l => l.StartsWith("level") || l == "quit").ToArray();
+        Assert.Equal(new[] { "level menu", "level menu", "level tuto", "level menu", "quit" }, shown);
     }
 
     [Fact]
@@ -185,5 +187,26 @@ public class GameTests : Play
         }
         Do("wait 20");
         Assert.Contains("PLAYER LOSE!", Engine.Logs);
+    }
+
+    [Fact]
+    public void EnemyTurnThatKillsTheLastUnitEndsInALoss()
+    {
+        Battle();
+        GameObject knight = Find("Knight(Clone)");
+        Act(knight, 1);
+        Click(TileAt(3, 3));
+        Do("wait 2");
+        Find("Archer(Clone)").GetComponent<Unit>().TakeDamage(10);
+        Find("Assassin(Clone)").GetComponent<Unit>().TakeDamage(10);
+        knight.GetComponent<Unit>().TakeDamage(knight.GetComponent<Unit>().life - 1);
+        Do("wait 1.5");
+        EndTurn();
+        Do("wait 30");
+        Assert.Empty(Team(Unit.Team.player));
+        Assert.Contains("PLAYER LOSE!", Engine.Logs);
+        EndTurn();
+        Do("wait 15");
+        Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("Exception"));
     }
 }
