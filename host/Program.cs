@@ -48,10 +48,11 @@ public static class Program
                 Frames(1);
                 break;
             case "at":
-                GameObject target = Object.FindObjectsOfType<GameObject>().FirstOrDefault(g => g.name == line.Substring(3).Trim());
+                string name = line.Substring(3).Trim();
+                GameObject target = Object.FindObjectsOfType<GameObject>().FirstOrDefault(g => g.name == name);
                 if (target == null)
                 {
-                    Output.WriteLine("nothing is named " + line.Substring(3).Trim());
+                    Output.WriteLine("nothing is named " + name);
                     break;
                 }
                 Vector3 p = ScreenPoint(target);

@@ -79,13 +79,8 @@ public class GameTests : Play
         Assert.True(Shows("Don't worry, some prisonners in the fortress join your side!"));
         Assert.Contains(Find("Prisoner"), Game.allUnits);
         Do("wait 11");
-        foreach (GameObject enemy in Game.allUnits.Where(u => u.GetComponent<Unit>().team == Unit.Team.enemy))
-        {
-            enemy.GetComponent<Unit>().TakeDamage(10);
-        }
-        Do("wait 1.5");
-        EndTurn();
-        Do("wait 3");
+        DefeatThenEndTurn(Unit.Team.enemy);
+        Do("wait 0.5");
         MainMenu menu = Object.FindObjectOfType<MainMenu>();
         Assert.True(menu.showMenu && menu.tutoDone);
         Do("mouse 200 438", "click");
@@ -99,13 +94,7 @@ public class GameTests : Play
         Do("mouse 200 518", "click", "key T", "wait 0.5");
         EndTurn();
         WaitForPlayerTurn();
-        foreach (GameObject unit in Team(Unit.Team.player))
-        {
-            unit.GetComponent<Unit>().TakeDamage(10);
-        }
-        Do("wait 1.5");
-        EndTurn();
-        Do("wait 2.5");
+        DefeatThenEndTurn(Unit.Team.player);
         Assert.True(Object.FindObjectOfType<MainMenu>().showMenu);
         Assert.Contains("PLAYER LOSE!", Engine.Logs);
     }
@@ -136,13 +125,7 @@ public class GameTests : Play
         {
             Assert.Equal(2, Team(Unit.Team.enemy).Count);
             WaitForPlayerTurn();
-            foreach (GameObject enemy in Team(Unit.Team.enemy))
-            {
-                enemy.GetComponent<Unit>().TakeDamage(10);
-            }
-            Do("wait 1.5");
-            EndTurn();
-            Do("wait 2.5");
+            DefeatThenEndTurn(Unit.Team.enemy);
         }
         Assert.True(Object.FindObjectOfType<MainMenu>().showMenu);
         Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("Exception"));
@@ -173,13 +156,7 @@ public class GameTests : Play
         WaitForPlayerTurn();
         Assert.Equal(3, Actions);
         Assert.True(assassin.GetComponent<Unit>().canMove);
-        foreach (GameObject enemy in Team(Unit.Team.enemy))
-        {
-            enemy.GetComponent<Unit>().TakeDamage(10);
-        }
-        Do("wait 1.5");
-        EndTurn();
-        Do("wait 2.5");
+        DefeatThenEndTurn(Unit.Team.enemy);
         Assert.Contains("PLAYER WIN!", Engine.Logs);
         foreach (GameObject unit in Team(Unit.Team.player))
         {

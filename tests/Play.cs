@@ -135,6 +135,18 @@ public abstract class Play
         Assert.NotNull(Shown("buttonEndTurn"));
     }
 
+    /// <summary>Kills every unit of the team, then ends the turn once they have fallen.</summary>
+    protected void DefeatThenEndTurn(Unit.Team team)
+    {
+        foreach (GameObject unit in Team(team))
+        {
+            unit.GetComponent<Unit>().TakeDamage(10);
+        }
+        Do("wait 1.5");
+        EndTurn();
+        Do("wait 2.5");
+    }
+
     protected static List<GameObject> Team(Unit.Team team)
     {
         return Game.allUnits.Where(u => u.GetComponent<Unit>().team == team).ToList();
