@@ -42,8 +42,8 @@ public class AI_Enemy : MonoBehaviour
 		
 		while(actionPoints > 0)
 		{
-			// Pushes the remaining points to Game each pass so its count follows the AI's
-			// spending.
+			// Pushes the remaining points to Game each pass, and once more after the loop, so its
+			// count follows the AI's spending.
 			GetComponent<Game>().actionPoints = actionPoints;
 			if(enemies.Count == 0)
 			{
@@ -209,12 +209,15 @@ public class AI_Enemy : MonoBehaviour
 					}
 					
 					GameObject nearestTile = null;
-					// r[nearestT] assumes the ring has at least one tile; an empty result would
-					// throw here.
-					nearestTile = r[nearestT].gameObject;
+					// An empty ring (every tile at that distance blocked) leaves no tile, and the
+					// enemy is then dropped from the pool without moving.
+					if(r.Count > 0)
+					{
+						nearestTile = r[nearestT].gameObject;
+					}
 					
 					//If there is a player (not only obstacles on the map) 
-					if(nearNb != 100)
+					if(nearNb != 100 && nearestTile != null)
 					{
 						//Move to this tile
 						
@@ -236,12 +239,18 @@ public class AI_Enemy : MonoBehaviour
 						
 						yield return null;
 					}
+					else if(nearestTile == null)
+					{
+						enemies.RemoveAt(randI);
+						actions.RemoveAt(randI);
+					}
 					yield return null;
 				}
 				yield return null;
 			}
 			yield return null;
 		}
+		GetComponent<Game>().actionPoints = actionPoints;
 		yield return null;
 	}
 	

@@ -93,6 +93,7 @@ public class Archer : Unit {
 				Ray ray = Camera.main.ScreenPointToRay (Input.mousePosition);
 				RaycastHit[] hits;
 				hits = Physics.RaycastAll(ray);
+				moveSelected = null;
 
 				for(int h = 0; h<hits.Length;h++){
 					if(hits[h].collider.tag=="tile"){
@@ -428,6 +429,7 @@ public class Archer : Unit {
 		Vector3 a2 = arrowPoints[indexA+1];
 		
 		float at = 0;
+		gameObject.GetComponent<LineRenderer>().enabled=false;
 			
 		while(!fire){
 			float dA = Vector3.Distance(a1,a2);

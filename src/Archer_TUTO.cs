@@ -125,6 +125,7 @@ public class Archer_TUTO : Unit
 
 				Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 				RaycastHit[] hits = Physics.RaycastAll(ray);
+				moveSelected = null;
 
 				for (int i = 0; i < hits.Length; i++)
 				{
@@ -567,6 +568,7 @@ public class Archer_TUTO : Unit
 		Vector3 a1 = arrowPoints[indexA];
 		Vector3 a2 = arrowPoints[indexA+1];
 		float timeA = 0;
+		this.gameObject.GetComponent<LineRenderer>().enabled = false;
 		
 		
 		while(fire == false)

@@ -24,6 +24,7 @@ public class Assassin : Unit {
 	{
 		canMove = true;
 		canAttack = true;
+		moveLeft = 0;
 	}
 	
 	IEnumerator AttackTo(GameObject o)
@@ -408,13 +409,18 @@ public class Assassin : Unit {
 	
 	/// <summary>
 	/// Lets the unit spend leftover movement after attacking. It cannot be cancelled: only a click
-	/// on a valid tile ends the choice.
+	/// on a valid tile ends the choice, and with no free tile in reach it ends at once.
 	/// </summary>
 	IEnumerator MoveAfterHit()
 	{
 		bool getRange = false;
 		List<Tile> lt = new List<Tile>();
 		lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, moveLeft);
+		// lt always holds the unit's own tile first.
+		if(lt.Count == 1)
+		{
+			yield break;
+		}
 		Tile moveSelected = null;
 		
 		while(!getRange)
@@ -429,6 +435,7 @@ public class Assassin : Unit {
 			
 			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 			RaycastHit[] hits = Physics.RaycastAll(ray);
+			moveSelected = null;
 				
 			for(int i=0; i<hits.Length;i++)
 			{
@@ -527,6 +534,7 @@ public class Assassin : Unit {
 				
 				Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 				RaycastHit[] hits = Physics.RaycastAll(ray);
+				moveSelected = null;
 					
 				for(int i=0; i<hits.Length;i++)
 				{

@@ -13,6 +13,7 @@ public class Assassin_TUTO : Unit {
 	{
 		canMove = true;
 		canAttack = true;
+		moveLeft = 0;
 	}
 
 	/// <summary>
@@ -215,6 +216,7 @@ public class Assassin_TUTO : Unit {
 		float size = t1.texture.height * 0.1f / GlobalInformation.sh;
 		int j = 0;
 		float t = 0;
+		float limit = timer;
 		int	attackD = 0;
 
 		// Only the current circle shows its number texture; the others stay on ttFull until their
@@ -227,9 +229,8 @@ public class Assassin_TUTO : Unit {
 		bar.transform.position = new Vector3 (0.5f, 0.2f, 0.0f);
 		Vector3 bpos = bar.transform.position;
 
-		// The tips and the doubled timer show only until tuto is set, and tuto is set only after
-		// MoveAfterHit. The doubling changes the timer field itself, so it carries over to later
-		// attacks.
+		// The tips and the doubled time limit show only until tuto is set, and tuto is set only
+		// after MoveAfterHit. The doubling changes only this attack's limit.
 		if (!tuto)
 		{
 			UI_Tools.Write (gameObject, "5 circles will appear, you have to tap them following the order, to complete the attack.", new Vector3 (GlobalInformation.sw / 2, GlobalInformation.sh / 2, 0), 9f);
@@ -238,18 +239,18 @@ public class Assassin_TUTO : Unit {
 			yield return new WaitForSeconds (6.0f);
 			// The doubling happens after the tips, so their sixteen seconds of waiting do not use
 			// up the attack time.
-			timer = timer * 2;
+			limit = timer * 2;
 		}
 
 		while (attackOver == false)
 		{
 			t += Time.deltaTime;
-			// The bar starts at x 0.5 and slides right at 1/timer per second, so it moves one
+			// The bar starts at x 0.5 and slides right at 1/limit per second, so it moves one
 			// screen width over the time limit.
-			bpos.x += Time.deltaTime * (1 / timer);
+			bpos.x += Time.deltaTime * (1 / limit);
 			bar.transform.position = bpos;
-			// Taps are accepted for 10% past the timer; with timer 3 the window is 3.3 seconds.
-			if (t < timer + timer * 0.1f)
+			// Taps are accepted for 10% past the limit; with limit 3 the window is 3.3 seconds.
+			if (t < limit + limit * 0.1f)
 			{
 				if (j == 0)
 				{
@@ -379,7 +380,7 @@ public class Assassin_TUTO : Unit {
 
 	/// <summary>
 	/// Moves once within moveLeft tiles and offers no cancel: the player has to pick a tile before
-	/// the coroutine ends.
+	/// the coroutine ends, unless no free tile is in reach.
 	/// </summary>
 	IEnumerator	MoveAfterHit()
 	{
@@ -395,6 +396,9 @@ public class Assassin_TUTO : Unit {
 		bool	getRange = false;
 		List<Tile>	lt = new List<Tile>();
 		lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, moveLeft);
+		// lt always holds the unit's own tile first.
+		if (lt.Count == 1)
+			yield break;
 
 		Tile	moveSelected = null;
 		while (!getRange)
@@ -407,6 +411,7 @@ public class Assassin_TUTO : Unit {
 			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 			RaycastHit[] hits;
 			hits = Physics.RaycastAll(ray);
+			moveSelected = null;
 			for (int i = 0; i < hits.Length; i++)
 			{
 				if (hits[i].collider.tag == "tile" && hits[i].collider.gameObject.GetComponent<Tile>() != tile && lt.Contains(hits[i].collider.gameObject.GetComponent<Tile>()))
@@ -485,6 +490,7 @@ public class Assassin_TUTO : Unit {
 			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 			RaycastHit[] hits;
 			hits = Physics.RaycastAll(ray);
+			moveSelected = null;
 			for (int i = 0; i < hits.Length; i++)
 			{
 				if (hits[i].collider.tag == "tile" && hits[i].collider.gameObject.GetComponent<Tile>() != tile && lt.Contains(hits[i].collider.gameObject.GetComponent<Tile>()))

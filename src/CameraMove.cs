@@ -215,7 +215,8 @@ public class CameraMove : MonoBehaviour
             GUI.Label(new Rect(20, 20, 64, 64), rotaL);
             GUI.Label(new Rect(GlobalInformation.sw - 20 - 64, 20, 64, 64), rotaR);
 
-            if (Input.GetMouseButton(0))
+            // OnGUI runs several times a frame; the rotation is applied in the repaint pass only.
+            if (Input.GetMouseButton(0) && Event.current.type == EventType.Repaint)
             {
                 // Mouse y is flipped because GUI rects count from the top of the screen, and the
                 // position is scaled from 0..1 to pixels.

@@ -173,6 +173,7 @@ public class Game : MonoBehaviour {
                             // Waits a frame so this click is not read again as a tile click on the
                             // same frame.
                             yield return null;                                                     
+                            break;
                         }                                                                 
                     }
                 }

@@ -323,7 +323,10 @@ public class Game_Pimp : Game
             if (spawnIndex < 3)
             {
                 spawnIndex++;
+                // The player turn set above waits until the new wave stands.
+                playerTurn = false;
                 yield return StartCoroutine(Spawn());
+                playerTurn = true;
             }
             else
             {
@@ -335,6 +338,7 @@ public class Game_Pimp : Game
         if (nbP == 0)
         {
             FindObjectOfType<MainMenu>().showMenu = true;
+            playerTurn = false;
             Debug.Log("PLAYER LOSE!");
         }
         yield return null;
@@ -496,7 +500,10 @@ public class Game_Pimp : Game
             if (spawnIndex < 3)
             {
                 spawnIndex++;
+                // The enemy turn set above waits until the new wave stands.
+                enemyTurn = false;
                 yield return StartCoroutine(Spawn());
+                enemyTurn = true;
             }
             else
             {
@@ -507,6 +514,7 @@ public class Game_Pimp : Game
         if (nbP == 0)
         {
             FindObjectOfType<MainMenu>().showMenu = true;
+            enemyTurn = false;
             Debug.Log("PLAYER LOSE!");
         }
         yield return null;

@@ -155,6 +155,7 @@ IEnumerator Spawn()
 						// dropped back to tile height plus one when placed.
 						selectedObject.transform.position = selectedObject.transform.position + new Vector3(0,1,0);
 						yield return null;
+						break;
 					}
 				}
 			}
@@ -252,6 +253,9 @@ IEnumerator StartEnemyTurn()
 		if(!secondWave)
 		{
 			secondWave = true;
+			// Clears playerTurn, which was set above, so only LoadSecondTuto starts the next
+			// player turn.
+			playerTurn = false;
 			yield return StartCoroutine(LoadSecondTuto());
 		}
 		else
@@ -264,6 +268,7 @@ IEnumerator StartEnemyTurn()
 	if(nbP == 0)
 	{
 		FindObjectOfType<MainMenu>().showMenu = true;
+		playerTurn = false;
 		Debug.Log ("PLAYER LOSE!");
 	}
 	
@@ -528,6 +533,7 @@ IEnumerator StartPlayerTurn()
 	if(nbP == 0)
 	{
 		FindObjectOfType<MainMenu>().showMenu = true;
+		enemyTurn = false;
 		Debug.Log ("PLAYER LOSE!");
 	}
 	yield return null;

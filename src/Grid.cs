@@ -37,7 +37,7 @@ public class Grid : MonoBehaviour {
 	void Update () {
         if (generate)
         {
-            StartCoroutine(GenerateGrid(x, y, startPosition));
+            GenerateEditor();
             generate = false;
         }
 	}
@@ -55,7 +55,18 @@ public class Grid : MonoBehaviour {
     [ContextMenu("GenerateGrid")]
     void GenerateEditor()
     {
-        StartCoroutine(GenerateGrid(x, y, startPosition));
+        IEnumerator generation = GenerateGrid(x, y, startPosition);
+        // Coroutines do not resume in edit mode, so there the grid is built in one go.
+        if (Application.isPlaying)
+        {
+            StartCoroutine(generation);
+        }
+        else
+        {
+            while (generation.MoveNext())
+            {
+            }
+        }
     }
 
     public IEnumerator GenerateGrid(int x, int y, Vector3 startPos)

@@ -169,6 +169,7 @@ public class Knight : Unit
                 RaycastHit[] hits;
                 //cast a ray a collect all objects that the ray interacts with
                 hits = Physics.RaycastAll(ray);
+                moveSelected = null;
                 int i = 0;
                 while (i < hits.Length)
                 {

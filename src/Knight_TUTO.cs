@@ -187,6 +187,7 @@ public class Knight_TUTO : Unit {
                 // Check if one of tile in range is hover
                 Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
                 RaycastHit[] hits = Physics.RaycastAll(ray);
+                moveSelected = null;
                 for (int i = 0; i < hits.Length; i++)
                 {
                     if (hits[i].collider.tag == "tile" && hits[i].collider.gameObject.GetComponent<Tile>() != tile

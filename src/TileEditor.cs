@@ -101,7 +101,8 @@ public class TileEditor : MonoBehaviour {
 				if(hits[i].collider.tag == "obstacle")
 				{
 					// Immediate destruction takes the collider away this frame, so the next
-					// frame's ray hits what lies below.
+					// frame's ray hits what lies below; the tile is freed first.
+					hits[i].collider.gameObject.GetComponent<Obstacle>().tile.tile = Tile.onTile.none;
 					DestroyImmediate(hits[i].collider.gameObject);
 					break;
 				}
@@ -122,6 +123,7 @@ public class TileEditor : MonoBehaviour {
 				{
 					if(hits[i].collider.tag == "obstacle")
 					{
+						hits[i].collider.gameObject.GetComponent<Obstacle>().tile.tile = Tile.onTile.none;
 						DestroyImmediate(hits[i].collider.gameObject);
 						break;
 					}

@@ -292,6 +292,7 @@ public class Unit : MonoBehaviour
 
         // Remove from unit list
         Game.allUnits.Remove(this.gameObject);
+        tile.tile = Tile.onTile.none;
 
         // Make object go down
         GameObject parent = new GameObject();

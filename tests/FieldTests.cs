@@ -56,6 +56,7 @@ public class FieldTests : Play
         Assert.Contains(Object.FindObjectsOfType<Obstacle>(), o => o.tile == TileAt(6, 2));
         Do("key X", "wait 0.1");
         Assert.DoesNotContain(Object.FindObjectsOfType<Obstacle>(), o => o.tile == TileAt(6, 2));
+        Assert.Equal(Tile.onTile.none, TileAt(6, 2).tile);
         Point(TileAt(7, 1));
         Do("key E", "wait 0.1");
         Assert.Contains(Object.FindObjectsOfType<Obstacle>(), o => o.name == "ObstacleM(Clone)");

@@ -54,6 +54,10 @@ public class GameTests : Play
         Assert.True(Shows("Look, an enemy is low life! Select a Knight, move near him and attack it."));
         Do("click");
         Act(knight, 1);
+        Point(TileAt(4, 2));
+        Do("mouse 512 1000", "click", "wait 2");
+        Assert.Same(TileAt(5, 0), knight.GetComponent<Unit>().tile);
+        Act(knight, 1);
         Click(TileAt(4, 2));
         Do("wait 1");
         Act(knight, 2);
@@ -96,7 +100,39 @@ public class GameTests : Play
         WaitForPlayerTurn();
         DefeatThenEndTurn(Unit.Team.player);
         Assert.True(Object.FindObjectOfType<MainMenu>().showMenu);
-        Assert.Contains("PLAYER LOSE!", Engine.Logs);
+        Do("wait 5");
+        Assert.DoesNotContain("enemyturn", Engine.Logs.SkipWhile(l => l != "PLAYER LOSE!"));
+    }
+
+    [Fact]
+    public void TutorialWaveClearedInTheEnemyTurnGivesOnePlayerTurn()
+    {
+        Start("menu");
+        Do("mouse 200 518", "click", "key T", "wait 0.5");
+        EndTurn();
+        WaitForPlayerTurn();
+        EndTurn();
+        Do("wait 3");
+        foreach (GameObject enemy in Team(Unit.Team.enemy))
+        {
+            enemy.GetComponent<Unit>().TakeDamage(10);
+        }
+        Do("wait 30");
+        Assert.True(Find("BackupKnight").activeSelf);
+        Assert.Single(Object.FindObjectsOfType<GUITexture>(), t => t.enabled && t.texture.name == "buttonEndTurn");
+    }
+
+    [Fact]
+    public void LosingTheFortressEndsItsTurns()
+    {
+        Start("menu");
+        Do("key T", "mouse 200 438", "click", "wait 8.5");
+        EndTurn();
+        WaitForPlayerTurn();
+        DefeatThenEndTurn(Unit.Team.player);
+        Do("wait 5");
+        Assert.True(Object.FindObjectOfType<MainMenu>().showMenu);
+        Assert.DoesNotContain("enemyturn", Engine.Logs.SkipWhile(l => l != "PLAYER LOSE!"));
     }
 
     [Fact]

@@ -18,6 +18,11 @@ public class UnitTests : Play
         Assert.Equal(3, Actions);
         Assert.True(knight.GetComponent<Unit>().canAttack);
         Act(knight, 1);
+        Point(TileAt(3, 3));
+        Do("mouse 512 1000", "click", "wait 2");
+        Assert.Same(TileAt(2, 0), knight.GetComponent<Unit>().tile);
+        Assert.Equal(3, Actions);
+        Act(knight, 1);
         Assert.Equal(Color.cyan, TileAt(3, 3).GetComponent<MeshRenderer>().material.color);
         Click(TileAt(3, 3));
         Do("wait 2");
@@ -107,10 +112,35 @@ public class UnitTests : Play
     }
 
     [Fact]
+    public void AssassinsLeftoverMoveNeedsAFreeTileAndLastsOneTurn()
+    {
+        Battle();
+        GameObject assassin = Find("Assassin(Clone)");
+        Act(assassin, 1);
+        Click(TileAt(4, 1));
+        Do("wait 2");
+        foreach (Tile t in HexagonalGrid.CheckObstacles(TileAt(4, 1).cubeCoordinates, 1).Skip(1))
+        {
+            t.tile = Tile.onTile.obstacle;
+        }
+        Act(assassin, 2);
+        Click(TileAt(4, 2));
+        Do("wait 0.5");
+        Assert.Equal(1, Actions);
+        DefeatThenEndTurn(Unit.Team.enemy);
+        WaitForPlayerTurn();
+        Assert.Equal(0, assassin.GetComponent<Assassin>().moveLeft);
+    }
+
+    [Fact]
     public void EnemyTurnSpendsItsPointsMovingAndAttacking()
     {
         Battle();
         Vector3 before = Find("EnemyKnight").transform.position;
+        foreach (Tile t in HexagonalGrid.CheckObstacles(TileAt(6, 6).cubeCoordinates, 1).Skip(1))
+        {
+            t.tile = Tile.onTile.obstacle;
+        }
         EndTurn();
         Do("wait 3");
         Assert.Equal("ENEMY", Object.FindObjectOfType<Game>().whoTurn);
@@ -118,6 +148,7 @@ public class UnitTests : Play
         Assert.Contains(Engine.Logs, l => l.StartsWith("player in move"));
         Assert.NotEqual(before, Find("EnemyKnight").transform.position);
         Assert.True(Team(Unit.Team.player).Sum(u => u.GetComponent<Unit>().life) < 11);
+        Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("Exception"));
     }
 
     [Fact]
@@ -138,6 +169,7 @@ public class UnitTests : Play
         Do("wait 1.2");
         Assert.Empty(knight.hLife);
         Assert.DoesNotContain(knight.gameObject, Game.allUnits);
+        Assert.Equal(Tile.onTile.none, knight.tile.tile);
         Assert.Equal("death", knight.animation.playing.name);
         Assert.True(knight.transform.parent.position.y < knight.transform.position.y);
     }

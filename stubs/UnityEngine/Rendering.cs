@@ -84,6 +84,15 @@ namespace UnityEngine
         public GUIStyle label = new GUIStyle();
     }
 
+    public enum EventType { Repaint }
+
+    /// <summary>The stand-in runs OnGUI once a frame, as its repaint pass.</summary>
+    public class Event
+    {
+        public static Event current = new Event();
+        public EventType type = EventType.Repaint;
+    }
+
     /// <summary>Records what each OnGUI draws, in Engine.Drawn.</summary>
     public static class GUI
     {
