@@ -54,8 +54,7 @@ public class GameTests : Play
         Assert.True(Shows("Look, an enemy is low life! Select a Knight, move near him and attack it."));
         Do("click");
         Act(knight, 1);
-        Point(TileAt(4, 2));
-        Do("mouse 512 1000", "click", "wait 2");
+        ClickOffTheBoardAfter(TileAt(4, 2));
         Assert.Same(TileAt(5, 0), knight.GetComponent<Unit>().tile);
         Act(knight, 1);
         Click(TileAt(4, 2));

@@ -56,6 +56,22 @@ public abstract class Play
         Do("click");
     }
 
+    /// <summary>Hovers the tile, then clicks with the pointer above the window, where the ray meets nothing.</summary>
+    protected void ClickOffTheBoardAfter(Tile hovered)
+    {
+        Point(hovered);
+        Do("mouse 512 1000", "click", "wait 2");
+    }
+
+    /// <summary>Blocks every free tile next to this one.</summary>
+    protected static void BoxIn(Tile tile)
+    {
+        foreach (Tile t in HexagonalGrid.CheckObstacles(tile.cubeCoordinates, 1).Skip(1))
+        {
+            t.tile = Tile.onTile.obstacle;
+        }
+    }
+
     protected void Point(Object o)
     {
         GameObject g = o is GameObject go ? go : ((Component)o).gameObject;

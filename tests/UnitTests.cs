@@ -18,8 +18,7 @@ public class UnitTests : Play
         Assert.Equal(3, Actions);
         Assert.True(knight.GetComponent<Unit>().canAttack);
         Act(knight, 1);
-        Point(TileAt(3, 3));
-        Do("mouse 512 1000", "click", "wait 2");
+        ClickOffTheBoardAfter(TileAt(3, 3));
         Assert.Same(TileAt(2, 0), knight.GetComponent<Unit>().tile);
         Assert.Equal(3, Actions);
         Act(knight, 1);
@@ -119,10 +118,7 @@ public class UnitTests : Play
         Act(assassin, 1);
         Click(TileAt(4, 1));
         Do("wait 2");
-        foreach (Tile t in HexagonalGrid.CheckObstacles(TileAt(4, 1).cubeCoordinates, 1).Skip(1))
-        {
-            t.tile = Tile.onTile.obstacle;
-        }
+        BoxIn(TileAt(4, 1));
         Act(assassin, 2);
         Click(TileAt(4, 2));
         Do("wait 0.5");
@@ -137,10 +133,7 @@ public class UnitTests : Play
     {
         Battle();
         Vector3 before = Find("EnemyKnight").transform.position;
-        foreach (Tile t in HexagonalGrid.CheckObstacles(TileAt(6, 6).cubeCoordinates, 1).Skip(1))
-        {
-            t.tile = Tile.onTile.obstacle;
-        }
+        BoxIn(TileAt(6, 6));
         EndTurn();
         Do("wait 3");
         Assert.Equal("ENEMY", Object.FindObjectOfType<Game>().whoTurn);
