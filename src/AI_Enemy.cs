@@ -77,7 +77,7 @@ public class AI_Enemy : MonoBehaviour
 			//Check if enemy can attack or move/attack or move
 			
 			//If can attack (no move)
-			List<Tile> rangeEA = new List<Tile>();;
+			List<Tile> rangeEA = new List<Tile>();
 			rangeEA = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(e.GetComponent<Unit>().tile.cubeCoordinates, e.GetComponent<Unit>().range));
 			
 			//Object init

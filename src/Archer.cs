@@ -282,7 +282,7 @@ public class Archer : Unit {
 			Vector3 p1 = new Vector3(0,5,0) + Vector3.Lerp (p0,targetPos,0.3f);
 			Vector3 p2 = new Vector3(0,5,0) + Vector3.Lerp (p0,targetPos,0.6f);
 			
-			Vector3 p3 = targetPos + new Vector3(0,0,0);
+			Vector3 p3 = targetPos;
 			
 			arrowPoints = DrawBezierCurve(p0,p1,p2,p3,20);
 			
@@ -310,7 +310,7 @@ public class Archer : Unit {
 						}
 					}
 				}
-			;}
+			}
 			
 			
 			yield return null;
@@ -393,7 +393,7 @@ public class Archer : Unit {
 		Vector3 p0 = transform.position + transform.right*0.5f;
 		Vector3 p1 = new Vector3(0,5,0) + Vector3.Lerp (p0,targetPos,0.3f);
 		Vector3 p2 = new Vector3(0,5,0) + Vector3.Lerp (p0,targetPos,0.6f);
-		Vector3 p3 = targetPos + new Vector3(0,0,0);
+		Vector3 p3 = targetPos;
 		
 		arrowPoints = DrawBezierCurve(p0,p1,p2,p3,20);
 		
@@ -416,7 +416,7 @@ public class Archer : Unit {
 					}
 				}
 			}
-		;}
+		}
 			
 			
 		bool fire = false;
@@ -478,7 +478,7 @@ public class Archer : Unit {
 		LineRenderer lr = gameObject.GetComponent<LineRenderer>();
 		lr.enabled=true;
 		for(int j=0;j<=seg;j++){
-			float t=(float)j/(float)seg;
+			float t=(float)j/seg;
 			Vector3 p = CalculateBezierPoint(t,p0,p1,p2,p3);
 			points.Add(p);
 			lr.SetPosition(j,p);

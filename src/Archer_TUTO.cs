@@ -397,7 +397,7 @@ public class Archer_TUTO : Unit
 			// toward the target.
 			Vector3 p1 = new Vector3(0, 5, 0) + Vector3.Lerp(p0,tPos,0.3f);
 			Vector3 p2 = new Vector3(0, 5, 0) + Vector3.Lerp(p0,tPos,0.6f);
-			Vector3 p3 = tPos + new Vector3(0, 0, 0);
+			Vector3 p3 = tPos;
 			
 			arrowPoints = DrawBezierCurve(p0,p1,p2,p3, 20);
 			
@@ -530,7 +530,7 @@ public class Archer_TUTO : Unit
 		Vector3 p0 = transform.position + transform.right * .5f;
 		Vector3 p1 = new Vector3(0, 5, 0) + Vector3.Lerp(p0,tPos,0.3f);
 		Vector3 p2 = new Vector3(0, 5, 0) + Vector3.Lerp(p0,tPos,0.6f);
-		Vector3 p3 = tPos + new Vector3(0, 0, 0);
+		Vector3 p3 = tPos;
 		
 		arrowPoints = DrawBezierCurve(p0,p1,p2,p3, 20);
 		
@@ -609,7 +609,7 @@ public class Archer_TUTO : Unit
 
 				// Random.Range with ints excludes the maximum, so dealt damage runs from 1 to
 				// damage; damage 5 gives 1 to 5.
-				int randDamage = UnityEngine.Random.Range(0, damage);
+				int randDamage = Random.Range(0, damage);
 				int d = damage - randDamage;
 
 				tu.TakeDamage(d);

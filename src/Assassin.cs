@@ -29,8 +29,8 @@ public class Assassin : Unit {
 	
 	IEnumerator AttackTo(GameObject o)
 	{
-		Vector3 lookAt = new Vector3(o.transform.position.x, base.transform.position.y, o.transform.position.z);
-		base.transform.LookAt(lookAt);
+		Vector3 lookAt = new Vector3(o.transform.position.x, transform.position.y, o.transform.position.z);
+		transform.LookAt(lookAt);
 		
 		// Random.Range with ints excludes the upper bound, so d lies in 1..damage when damage is
 		// positive; with damage 5, d is 1 to 5.
@@ -77,7 +77,7 @@ public class Assassin : Unit {
 				{
 					if(hits[i].collider.tag == "tile")
 					{
-						if(hits[i].collider.gameObject.GetComponent<Tile>() != this.tile)
+						if(hits[i].collider.gameObject.GetComponent<Tile>() != tile)
 						{
 							if(lt.Contains(hits[i].collider.gameObject.GetComponent<Tile>()))
 							{
@@ -129,7 +129,7 @@ public class Assassin : Unit {
 							t.gameObject.GetComponent<MeshRenderer>().material.color = Color.white;
 						}
 						
-						Game.FindObjectOfType<Game>().actionPoints += 1;
+						FindObjectOfType<Game>().actionPoints += 1;
 						
 						cancel = true;
 						
@@ -441,7 +441,7 @@ public class Assassin : Unit {
 			{
 				if(hits[i].collider.tag == "tile")
 				{
-					if(hits[i].collider.gameObject.GetComponent<Tile>() != this.tile)
+					if(hits[i].collider.gameObject.GetComponent<Tile>() != tile)
 					{
 						if(lt.Contains(hits[i].collider.gameObject.GetComponent<Tile>()))
 						{
@@ -469,10 +469,10 @@ public class Assassin : Unit {
 
 		bool makeMove = false;
 		
-		Vector3 lookAt = new Vector3(moveSelected.transform.position.x, base.transform.position.y, moveSelected.transform.position.z);
-		base.transform.LookAt(lookAt);
+		Vector3 lookAt = new Vector3(moveSelected.transform.position.x, transform.position.y, moveSelected.transform.position.z);
+		transform.LookAt(lookAt);
 			
-		Vector3 lFrom = new Vector3(transform.position.x, base.transform.position.y, base.transform.position.z);
+		Vector3 lFrom = new Vector3(transform.position.x, transform.position.y, transform.position.z);
 		float t1=0;
 		// Cleared before moving so the leftover can be spent only once.
 		moveLeft = 0;
@@ -485,13 +485,13 @@ public class Assassin : Unit {
 			//Smooth out the transition 0 - 1
 			if(t1 < 1)
 			{
-				base.transform.position = Vector3.Lerp(lFrom, lookAt, t1);
+				transform.position = Vector3.Lerp(lFrom, lookAt, t1);
 			}
 			//When the transition is greater then 1, set the player in position to the destination tile
 			else
 			{
 				t1 = 1;
-				base.transform.position = Vector3.Lerp(lFrom, lookAt, t1);
+				transform.position = Vector3.Lerp(lFrom, lookAt, t1);
 				// The tile flags change only when the move ends, so the old tile shows as taken
 				// while the unit is moving.
 				tile.tile = Tile.onTile.none;
@@ -540,7 +540,7 @@ public class Assassin : Unit {
 				{
 					if(hits[i].collider.tag == "tile")
 					{
-						if(hits[i].collider.gameObject.GetComponent<Tile>() != this.tile)
+						if(hits[i].collider.gameObject.GetComponent<Tile>() != tile)
 						{
 							if(lt.Contains(hits[i].collider.gameObject.GetComponent<Tile>()))
 							{
@@ -571,7 +571,7 @@ public class Assassin : Unit {
 							t.gameObject.GetComponent<MeshRenderer>().material.color = Color.white;
 						}
 						cancel = true;
-						Game.FindObjectOfType<Game>().actionPoints += 1;
+						FindObjectOfType<Game>().actionPoints += 1;
 						break;
 					}
 				}
@@ -586,10 +586,10 @@ public class Assassin : Unit {
 			
 			bool makeMove = false;
 			
-			Vector3 lookAt = new Vector3(moveSelected.transform.position.x, base.transform.position.y, moveSelected.transform.position.z);
-			base.transform.LookAt(lookAt);
+			Vector3 lookAt = new Vector3(moveSelected.transform.position.x, transform.position.y, moveSelected.transform.position.z);
+			transform.LookAt(lookAt);
 			
-			Vector3 lFrom = new Vector3(transform.position.x, base.transform.position.y, base.transform.position.z);
+			Vector3 lFrom = new Vector3(transform.position.x, transform.position.y, transform.position.z);
 			float t1=0;
 			// Leftover movement for MoveAfterHit, kept at 0 or above; with movement 4 and distance
 			// 3 it is 1.
@@ -606,13 +606,13 @@ public class Assassin : Unit {
 				//Smooth out the transition 0 - 1
 				if(t1 < 1)
 				{
-					base.transform.position = Vector3.Lerp(lFrom, lookAt, t1);
+					transform.position = Vector3.Lerp(lFrom, lookAt, t1);
 				}
 				//When the transition is greater then 1, set the player in position to the destination tile and say can't move
 				else
 				{
 					t1 = 1;
-					base.transform.position = Vector3.Lerp(lFrom, lookAt, t1);
+					transform.position = Vector3.Lerp(lFrom, lookAt, t1);
 					tile.tile = Tile.onTile.none;
 					tile = moveSelected;
 					tile.tile = Tile.onTile.unit;

@@ -21,7 +21,7 @@ public class Game_Pimp : Game
 
     void GetUnits()
     {
-        allUnits = GameObject.FindGameObjectsWithTag("unit").ToList<GameObject>();
+        allUnits = GameObject.FindGameObjectsWithTag("unit").ToList();
     }
 
     void Update()
@@ -64,7 +64,7 @@ public class Game_Pimp : Game
     {
         List<Tile> spawnT = new List<Tile>();
         List<Tile> allT = new List<Tile>();
-        allT = Grid.listTiles.Values.ToList<Tile>();
+        allT = Grid.listTiles.Values.ToList();
         // Yielding the list only delays by one frame; the coroutine resumes with the same list.
         yield return allT;
         int chargeBefore = 0;
@@ -235,7 +235,7 @@ public class Game_Pimp : Game
     IEnumerator Spawn()
     {
         List<Tile> allT = new List<Tile>();
-        allT = Grid.listTiles.Values.ToList<Tile>();
+        allT = Grid.listTiles.Values.ToList();
         int chargeBefore = 0;
         for (int i = 0; i < allT.Count; i++)
         {

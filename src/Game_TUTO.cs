@@ -22,7 +22,7 @@ void Start()
 /// </summary>
 void GetUnits()
 {
-	allUnits = ((GameObject[])GameObject.FindGameObjectsWithTag("unit")).ToList();
+	allUnits = GameObject.FindGameObjectsWithTag("unit").ToList();
 }
 
 void Update()

@@ -50,7 +50,7 @@ public class HexagonalGrid : MonoBehaviour {
             Vector3 cubeCoordinates;
             cubeCoordinates = new Vector3();
             cubeCoordinates.x = (int)v.y;
-            cubeCoordinates.z = Mathf.RoundToInt((int)v.x - ((int)cubeCoordinates.x - ((int)cubeCoordinates.x & 1)) / 2);
+            cubeCoordinates.z = (int)v.x - ((int)cubeCoordinates.x - ((int)cubeCoordinates.x & 1)) / 2;
             cubeCoordinates.y = -cubeCoordinates.x - cubeCoordinates.z;
             return cubeCoordinates;
     }
