@@ -52,8 +52,6 @@ public class AI_Enemy : MonoBehaviour
 			
 			//Select a random enemy
 			int i = Random.Range(0, enemies.Count);
-			// randI equals i; both index the same enemy and action slot.
-			int randI = i;
 			GameObject e = enemies[i];
 			
 			e.GetComponent<Unit>().ColorRange();
@@ -77,8 +75,7 @@ public class AI_Enemy : MonoBehaviour
 			//Check if enemy can attack or move/attack or move
 			
 			//If can attack (no move)
-			List<Tile> rangeEA = new List<Tile>();
-			rangeEA = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(e.GetComponent<Unit>().tile.cubeCoordinates, e.GetComponent<Unit>().range));
+			List<Tile> rangeEA = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(e.GetComponent<Unit>().tile.cubeCoordinates, e.GetComponent<Unit>().range));
 			
 			//Object init
 			ActionAI a = new ActionAI();
@@ -99,12 +96,12 @@ public class AI_Enemy : MonoBehaviour
 			if(actions[i].action1 != string.Empty)
 			{
 				Debug.Log("player in range_"+i);
-				yield return StartCoroutine(enemies[randI].GetComponent<Unit>().StartAIC(actions[randI].action1, actions[randI].a1));
+				yield return StartCoroutine(enemies[i].GetComponent<Unit>().StartAIC(actions[i].action1, actions[i].a1));
 				
 				// A plain attack costs no action point here; the unit is just removed from the
 				// pool.
-				enemies.RemoveAt(randI);
-				actions.RemoveAt(randI);
+				enemies.RemoveAt(i);
+				actions.RemoveAt(i);
 					
 				yield return null;
 			}
@@ -112,8 +109,7 @@ public class AI_Enemy : MonoBehaviour
 			{
 				//If can't attack (no move) check move/attack
 				
-				List<Tile> rangeE = new List<Tile>();
-				rangeE = e.GetComponent<Unit>().GetRangeAction();
+				List<Tile> rangeE = e.GetComponent<Unit>().GetRangeAction();
 				
 				foreach(GameObject p in player)
 				{
@@ -122,11 +118,9 @@ public class AI_Enemy : MonoBehaviour
 						actions[i].action1 = "MoveTo";
 						actions[i].action2 = "AttackTo";
 						
-						List<Tile> moveRange = new List<Tile>();
-						moveRange = HexagonalGrid.CheckObstacles(e.GetComponent<Unit>().tile.cubeCoordinates, e.GetComponent<Unit>().movement);
+						List<Tile> moveRange = HexagonalGrid.CheckObstacles(e.GetComponent<Unit>().tile.cubeCoordinates, e.GetComponent<Unit>().movement);
 						
-						List<Tile> victimeAttackRange = new List<Tile>();
-						victimeAttackRange = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(p.GetComponent<Unit>().tile.cubeCoordinates, e.GetComponent<Unit>().range));
+						List<Tile> victimeAttackRange = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(p.GetComponent<Unit>().tile.cubeCoordinates, e.GetComponent<Unit>().range));
 						
 						foreach(Tile t in moveRange)
 						{
@@ -148,19 +142,19 @@ public class AI_Enemy : MonoBehaviour
 				if(actions[i].action1 != string.Empty)
 				{
 					Debug.Log("player in move/range_"+i);
-					yield return StartCoroutine(enemies[randI].GetComponent<Unit>().StartAIC(actions[randI].action1, actions[randI].a1));
+					yield return StartCoroutine(enemies[i].GetComponent<Unit>().StartAIC(actions[i].action1, actions[i].a1));
 					// Move and attack each cost one point; the attack is skipped if the move spent
 					// the last point.
 					actionPoints--;
 					
-					if(actionPoints> 0 && actions[randI].action2 != string.Empty)
+					if(actionPoints> 0 && actions[i].action2 != string.Empty)
 					{
-						yield return StartCoroutine(enemies[randI].GetComponent<Unit>().StartAIC(actions[randI].action2, actions[randI].a2));
+						yield return StartCoroutine(enemies[i].GetComponent<Unit>().StartAIC(actions[i].action2, actions[i].a2));
 						actionPoints--;
 					}
 					
-					enemies.RemoveAt(randI);
-					actions.RemoveAt(randI);
+					enemies.RemoveAt(i);
+					actions.RemoveAt(i);
 						
 					yield return null;
 				}
@@ -190,8 +184,7 @@ public class AI_Enemy : MonoBehaviour
 					
 					//Look for nearest tile (to nearest player) who can move (not on an obstacle)
 					
-					List<Tile> r = new List<Tile>();
-					r = HexagonalGrid.GetRingObstacles(et.cubeCoordinates, e.GetComponent<Unit>().movement);
+					List<Tile> r = HexagonalGrid.GetRingObstacles(et.cubeCoordinates, e.GetComponent<Unit>().movement);
 					
 					Tile nearestPT = player[nearestP].GetComponent<Unit>().tile;
 					int nearestT = 0;
@@ -225,24 +218,24 @@ public class AI_Enemy : MonoBehaviour
 						actions[i].a1 = nearestTile;
 						
 						Debug.Log("player in move_"+i);
-						yield return StartCoroutine(enemies[randI].GetComponent<Unit>().StartAIC(actions[randI].action1, actions[randI].a1));
+						yield return StartCoroutine(enemies[i].GetComponent<Unit>().StartAIC(actions[i].action1, actions[i].a1));
 						actionPoints--;
 
-						if(actionPoints> 0 && actions[randI].action2 != string.Empty)
+						if(actionPoints> 0 && actions[i].action2 != string.Empty)
 						{
-							yield return StartCoroutine(enemies[randI].GetComponent<Unit>().StartAIC(actions[randI].action2, actions[randI].a2));
+							yield return StartCoroutine(enemies[i].GetComponent<Unit>().StartAIC(actions[i].action2, actions[i].a2));
 							actionPoints--;
 						}
 						
-						enemies.RemoveAt(randI);
-						actions.RemoveAt(randI);
+						enemies.RemoveAt(i);
+						actions.RemoveAt(i);
 						
 						yield return null;
 					}
 					else if(nearestTile == null)
 					{
-						enemies.RemoveAt(randI);
-						actions.RemoveAt(randI);
+						enemies.RemoveAt(i);
+						actions.RemoveAt(i);
 					}
 					yield return null;
 				}

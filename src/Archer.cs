@@ -75,9 +75,8 @@ public class Archer : Unit {
 	IEnumerator Move(){
 		
 		bool getRange = false;
-		List <Tile> lt = new List<Tile>();
 		
-		lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates,movement);
+		List <Tile> lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates,movement);
 		
 		Tile moveSelected = null;
 		bool cancel = false;

@@ -105,8 +105,7 @@ public class Archer_TUTO : Unit
 	{
 
 		bool getRange = false;
-		List<Tile> lt = new List<Tile>();
-		lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
+		List<Tile> lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
 		Tile moveSelected = null;
 
 		bool cancel = false;

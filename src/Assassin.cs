@@ -49,8 +49,7 @@ public class Assassin : Unit {
 	{
 		//Get attack range
 		bool getRange = false;
-		List<Tile> lt = new List<Tile>();
-		lt = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(tile.cubeCoordinates, range));
+		List<Tile> lt = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(tile.cubeCoordinates, range));
 		
 		bool cancel = false;
 		
@@ -103,8 +102,7 @@ public class Assassin : Unit {
 							t.gameObject.GetComponent<MeshRenderer>().material.color = Color.white;
 						}
 					
-						GameObject targetHit = null;
-						targetHit = Game.CheckIfUnitOnTile(choosen);
+						GameObject targetHit = Game.CheckIfUnitOnTile(choosen);
 						if(targetHit != null)
 						{
 							// The mini-game runs only if a unit stands on the chosen tile; an
@@ -414,8 +412,7 @@ public class Assassin : Unit {
 	IEnumerator MoveAfterHit()
 	{
 		bool getRange = false;
-		List<Tile> lt = new List<Tile>();
-		lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, moveLeft);
+		List<Tile> lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, moveLeft);
 		// lt always holds the unit's own tile first.
 		if(lt.Count == 1)
 		{
@@ -513,8 +510,7 @@ public class Assassin : Unit {
 	IEnumerator Move()
 	{
 		bool getRange = false;
-		List<Tile> lt = new List<Tile>();
-		lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
+		List<Tile> lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
 		Tile moveSelected = null;
 		
 		bool cancel = false;

@@ -39,8 +39,7 @@ public class Assassin_TUTO : Unit {
 	IEnumerator Attack()
 	{
 		bool getRange = false;
-		List<Tile>	lt = new List<Tile>();
-		lt = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(tile.cubeCoordinates, range));
+		List<Tile>	lt = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(tile.cubeCoordinates, range));
 
 		bool	cancel = false;
 		while (!cancel)
@@ -394,8 +393,7 @@ public class Assassin_TUTO : Unit {
 		}
 
 		bool	getRange = false;
-		List<Tile>	lt = new List<Tile>();
-		lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, moveLeft);
+		List<Tile>	lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, moveLeft);
 		// lt always holds the unit's own tile first.
 		if (lt.Count == 1)
 			yield break;
@@ -473,8 +471,7 @@ public class Assassin_TUTO : Unit {
 	IEnumerator Move()
 	{
 		bool	getRange = false;
-		List<Tile>	lt = new List<Tile>();
-		lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
+		List<Tile>	lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
 
 		Tile	moveSelected = null;
 		bool	cancel = false;

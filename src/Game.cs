@@ -89,9 +89,8 @@ public class Game : MonoBehaviour {
     IEnumerator Spawn()
     {
         List<Tile> spawnT = new List<Tile>();
-        List<Tile> allT = new List<Tile>();
 
-        allT = Grid.listTiles.Values.ToList();
+        List<Tile> allT = Grid.listTiles.Values.ToList();
 
         int c = 0;
         for (int i = 0; i < allT.Count; i++)
@@ -466,8 +465,7 @@ public class Game : MonoBehaviour {
             
 
             int actual, max;
-            int[] life = new int[2];
-            life = u.GetComponent<Unit>().GetLife();
+            int[] life = u.GetComponent<Unit>().GetLife();
             actual = life[0];
             max = life[1];
             

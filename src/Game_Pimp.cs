@@ -63,8 +63,7 @@ public class Game_Pimp : Game
     IEnumerator PlaceElements()
     {
         List<Tile> spawnT = new List<Tile>();
-        List<Tile> allT = new List<Tile>();
-        allT = Grid.listTiles.Values.ToList();
+        List<Tile> allT = Grid.listTiles.Values.ToList();
         // Yielding the list only delays by one frame; the coroutine resumes with the same list.
         yield return allT;
         int chargeBefore = 0;
@@ -234,8 +233,7 @@ public class Game_Pimp : Game
     /// </summary>
     IEnumerator Spawn()
     {
-        List<Tile> allT = new List<Tile>();
-        allT = Grid.listTiles.Values.ToList();
+        List<Tile> allT = Grid.listTiles.Values.ToList();
         int chargeBefore = 0;
         for (int i = 0; i < allT.Count; i++)
         {

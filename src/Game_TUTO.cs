@@ -61,9 +61,8 @@ void Update()
 IEnumerator Spawn()
 {
 	List<Tile> spawnT = new List<Tile>();
-	List<Tile> allT = new List<Tile>();
 
-	allT = Grid.listTiles.Values.ToList ();
+	List<Tile> allT = Grid.listTiles.Values.ToList ();
 
 	int count = 0;
 	// Yields after every 101 tiles so a large grid is scanned over several frames instead of

@@ -148,8 +148,7 @@ public class HexagonalGrid : MonoBehaviour {
         neighbors.Add(new Vector3(-1, 1, 0));
         neighbors.Add(new Vector3(-1, 0, 1));
         neighbors.Add(new Vector3(0, -1, 1));
-        Vector3 pos_neighbor = new Vector3();
-        pos_neighbor = pos + neighbors[dir];
+        Vector3 pos_neighbor = pos + neighbors[dir];
         return pos_neighbor;
     }
 
@@ -184,8 +183,7 @@ public class HexagonalGrid : MonoBehaviour {
     /// </summary>
     public static List<Tile> GetTrueRing(Vector3 pos, int range)
     {
-        Quaternion rotation = new Quaternion();
-        rotation = Quaternion.identity;
+        Quaternion rotation = Quaternion.identity;
         List<Tile> tiles = new List<Tile>();
         for (int i = 0; i < 180; i++)
         {
@@ -210,10 +208,9 @@ public class HexagonalGrid : MonoBehaviour {
     {
         Vector3 start_coord = start.cubeCoordinates;
         Vector3 end_coord = end.cubeCoordinates;
-        int distance = 0;
         // Cube distance is half the sum of axis differences; e.g. (0,0,0) to (2,-1,-1) gives 4 / 2
         // = 2.
-        distance = (int)(Mathf.Abs(start_coord.x - end_coord.x) + Mathf.Abs(start_coord.y - end_coord.y) + Mathf.Abs(start_coord.z - end_coord.z))/2;
+        int distance = (int)(Mathf.Abs(start_coord.x - end_coord.x) + Mathf.Abs(start_coord.y - end_coord.y) + Mathf.Abs(start_coord.z - end_coord.z))/2;
         return distance;
     }
 

@@ -48,10 +48,9 @@ public class Knight : Unit
     {
 
         bool getRange = false;
-        List<Tile> lt = new List<Tile>();
         // Candidate targets are every tile within range of the current tile, with no obstacle
         // check, unlike Move.
-        lt = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(tile.cubeCoordinates, range));
+        List<Tile> lt = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(tile.cubeCoordinates, range));
         bool cancel = false;
         // The outer loop runs at most once; both exits either cancel or finish one attack and then
         // break.
@@ -144,10 +143,9 @@ public class Knight : Unit
     IEnumerator Move()
     {
         bool getRange = false;
-        List<Tile> lt = new List<Tile>();
         // Reachable tiles come from CheckObstacles, so blocked tiles are never offered as
         // destinations.
-        lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
+        List<Tile> lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
         Tile moveSelected = null;
         bool cancel = false;
         while (!cancel)
@@ -332,8 +330,7 @@ public class Knight : Unit
                 // timer.
                 if (t >= timer + timer * 0.2f)
                 {
-                    Vector3 pPos = new Vector3();
-                    pPos = new Vector3(minusCircle.transform.position.x * GlobalInformation.sw, minusCircle.transform.position.y * GlobalInformation.sh, 3);
+                    Vector3 pPos = new Vector3(minusCircle.transform.position.x * GlobalInformation.sw, minusCircle.transform.position.y * GlobalInformation.sh, 3);
                     PartList.Instance.CreatePart("bad", Camera.main.ScreenToWorldPoint(pPos));
                     result += timer * 0.2f;
                     slashOver = true;
@@ -366,8 +363,7 @@ public class Knight : Unit
                             diff = timer * 0.4f;
                         }
                     }
-                    Vector3 pPos = new Vector3();
-                    pPos = new Vector3(Input.mousePosition.x, Input.mousePosition.y, 3);
+                    Vector3 pPos = new Vector3(Input.mousePosition.x, Input.mousePosition.y, 3);
 
                     if (diff >= (timer * 0.4f))
                     {
@@ -407,8 +403,7 @@ public class Knight : Unit
                 // The drag must end within 2.2 x timer, otherwise a 0.2 x timer penalty is added.
                 if (t >= (timer * 2 + (timer * 2 * 0.1f)))
                 {
-                    Vector3 pPos = new Vector3();
-                    pPos = new Vector3(associatedCircle.transform.position.x * GlobalInformation.sw, associatedCircle.transform.position.y * GlobalInformation.sh, 3);
+                    Vector3 pPos = new Vector3(associatedCircle.transform.position.x * GlobalInformation.sw, associatedCircle.transform.position.y * GlobalInformation.sh, 3);
                     PartList.Instance.CreatePart("bad", Camera.main.ScreenToWorldPoint(pPos));
                     result += timer * 0.2f;
                     dragOver = true;
@@ -419,8 +414,7 @@ public class Knight : Unit
                 {
                     if (Input.GetMouseButtonUp(0))
                     {
-                        Vector3 pPos = new Vector3();
-                        pPos = new Vector3(Input.mousePosition.x, Input.mousePosition.y, 3);
+                        Vector3 pPos = new Vector3(Input.mousePosition.x, Input.mousePosition.y, 3);
                         PartList.Instance.CreatePart("good", Camera.main.ScreenToWorldPoint(pPos));
                         associatedTex.enabled = false;
                         smallTex.enabled = false;
@@ -432,8 +426,7 @@ public class Knight : Unit
                 {
                     if (Input.GetMouseButtonUp(0))
                     {
-                        Vector3 pPos = new Vector3();
-                        pPos = new Vector3(Input.mousePosition.x, Input.mousePosition.y, 3);
+                        Vector3 pPos = new Vector3(Input.mousePosition.x, Input.mousePosition.y, 3);
                         PartList.Instance.CreatePart("bad", Camera.main.ScreenToWorldPoint(pPos));
                         result += timer * 0.2f;
                         dragOver = true;

@@ -49,10 +49,9 @@ public class Knight_TUTO : Unit {
     IEnumerator Attack()
     {
         bool getRange = false;
-        List<Tile> lt = new List<Tile>();
         // Range tiles include the knight's own tile, which is why it is skipped in the colouring
         // and hover tests below.
-        lt = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(tile.cubeCoordinates, range));
+        List<Tile> lt = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(tile.cubeCoordinates, range));
 
         UI_Write w = null;
         if (!tuto)
@@ -162,10 +161,9 @@ public class Knight_TUTO : Unit {
     IEnumerator Move()
     {
         bool getRange = false;
-        List<Tile> lt = new List<Tile>();
         // Unlike the attack range, reachable tiles come from the obstacle check, so blocked tiles
         // are never offered.
-        lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
+        List<Tile> lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
 
         Tile moveSelected = null;
 

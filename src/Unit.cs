@@ -79,13 +79,11 @@ public class Unit : MonoBehaviour
     /// </summary>
     public List<Tile> GetRangeAction()
     {
-        List<Tile> all = new List<Tile>();
-        all = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
+        List<Tile> all = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
         List<Tile> allR = new List<Tile>();
         foreach (Tile t in all)
         {
-            List<Tile> cT = new List<Tile>();
-            cT = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(t.cubeCoordinates, range));
+            List<Tile> cT = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(t.cubeCoordinates, range));
             foreach (Tile t2 in cT)
             {
                 if (!all.Contains(t2))
@@ -102,13 +100,11 @@ public class Unit : MonoBehaviour
     {
         // Shows move tiles dark and attack-only tiles light until any click, which clears both.
         bool showRange = false;
-        List<Tile> lt = new List<Tile>();
-        lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
+        List<Tile> lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
         List<Tile> lt2 = new List<Tile>();
         foreach (Tile t in lt)
         {
-            List<Tile> cT = new List<Tile>();
-            cT = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(t.cubeCoordinates, range));
+            List<Tile> cT = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(t.cubeCoordinates, range));
             foreach (Tile t2 in cT)
             {
                 if (!lt.Contains(t2))
@@ -159,13 +155,11 @@ public class Unit : MonoBehaviour
 
     public void ColorRange()
     {
-        List<Tile> lt = new List<Tile>();
-        lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
+        List<Tile> lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
         List<Tile> lt2 = new List<Tile>();
         foreach (Tile t in lt)
         {
-            List<Tile> cT = new List<Tile>();
-            cT = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(t.cubeCoordinates, range));
+            List<Tile> cT = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(t.cubeCoordinates, range));
             foreach (Tile t2 in cT)
             {
                 if (!lt.Contains(t2))
@@ -192,13 +186,11 @@ public class Unit : MonoBehaviour
 
     public void UncolorRange()
     {
-        List<Tile> lt = new List<Tile>();
-        lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
+        List<Tile> lt = HexagonalGrid.CheckObstacles(tile.cubeCoordinates, movement);
         List<Tile> lt2 = new List<Tile>();
         foreach (Tile t in lt)
         {
-            List<Tile> cT = new List<Tile>();
-            cT = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(t.cubeCoordinates, range));
+            List<Tile> cT = HexagonalGrid.GetTilesGrid(HexagonalGrid.GetRange(t.cubeCoordinates, range));
             foreach (Tile t2 in cT)
             {
                 if (!lt.Contains(t2))
