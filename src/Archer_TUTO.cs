@@ -374,11 +374,11 @@ public class Archer_TUTO : Unit
 			// Ring radius in tiles taken as range times 2.5, rounded; range 4 gives 10.
 			ltr = HexagonalGrid.GetTrueRing(tile.transform.position, Mathf.RoundToInt(range * 2.5f) );
 			
-			Color which = new Color(0.9f,0.7f,0.6f, 1);
+			Color c = new Color(0.9f,0.7f,0.6f, 1);
 			
 			foreach(Tile t in ltr)
 			{
-				t.gameObject.GetComponent<MeshRenderer>().material.color = which;
+				t.gameObject.GetComponent<MeshRenderer>().material.color = c;
 			}
 
 			// Slingshot aim: the target lies opposite the drag, 2.5 times further; dragging 2

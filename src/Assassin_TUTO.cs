@@ -434,7 +434,7 @@ public class Assassin_TUTO : Unit {
 		bool	makeMove = false;
 		Vector3 lookAt = new Vector3 (moveSelected.transform.position.x, transform.position.y, moveSelected.transform.position.z);
 		transform.LookAt (lookAt);
-		Vector3 f = new Vector3 (transform.position.x, transform.position.y, transform.position.z);
+		Vector3 lFrom = new Vector3 (transform.position.x, transform.position.y, transform.position.z);
 				float tl = 0;
 
 		// moveLeft is cleared before walking so the extra move cannot be used twice.
@@ -443,15 +443,15 @@ public class Assassin_TUTO : Unit {
 		{
 			// Advancing at moveSpeed divided by distance gives a constant speed whatever the path
 			// length; a zero distance would give a division by zero.
-			tl += Time.deltaTime * (moveSpeed / Vector3.Distance (f, lookAt));
+			tl += Time.deltaTime * (moveSpeed / Vector3.Distance (lFrom, lookAt));
 			if (tl < 1)
 			{
-				transform.position = Vector3.Lerp (f, lookAt, tl);
+				transform.position = Vector3.Lerp (lFrom, lookAt, tl);
 			}
 			else
 			{
 				tl = 1;
-				transform.position = Vector3.Lerp (f, lookAt, tl);
+				transform.position = Vector3.Lerp (lFrom, lookAt, tl);
 				// Occupancy switches only when the walk ends, so the old tile counts as taken
 				// until then.
 				tile.tile = Tile.onTile.none;
@@ -528,7 +528,7 @@ public class Assassin_TUTO : Unit {
 		bool			makeMove = false;
 		Vector3 lookAt = new Vector3 (moveSelected.transform.position.x, transform.position.y, moveSelected.transform.position.z);
 		transform.LookAt (lookAt);
-		Vector3 f = new Vector3 (transform.position.x, transform.position.y, transform.position.z);
+		Vector3 lFrom = new Vector3 (transform.position.x, transform.position.y, transform.position.z);
 		float tl = 0;
 		// Leftover movement is the movement stat minus the hex distance walked, floored at 0; e.g.
 		// movement 4 and a 3-tile walk leave 1.
@@ -537,15 +537,15 @@ public class Assassin_TUTO : Unit {
 			moveLeft = 0;
 		while (makeMove == false)
 		{
-			tl += Time.deltaTime * (moveSpeed / Vector3.Distance (f, lookAt));
+			tl += Time.deltaTime * (moveSpeed / Vector3.Distance (lFrom, lookAt));
 			if (tl < 1)
 			{
-				transform.position = Vector3.Lerp (f, lookAt, tl);
+				transform.position = Vector3.Lerp (lFrom, lookAt, tl);
 			}
 			else
 			{
 				tl = 1;
-				transform.position = Vector3.Lerp (f, lookAt, tl);
+				transform.position = Vector3.Lerp (lFrom, lookAt, tl);
 				tile.tile = Tile.onTile.none;
 				tile = moveSelected;
 				tile.tile = Tile.onTile.unit;

@@ -37,8 +37,8 @@ public class Game : MonoBehaviour {
     /// </summary>
     public List<Unit.Team> ut = new List<Unit.Team>();
 
-    public GameObject m;
-    public GameObject a;
+    public GameObject moveL;
+    public GameObject attackL;
 
     void Start()
     {
@@ -527,9 +527,7 @@ public class Game : MonoBehaviour {
 
     void StopShowAction()
     {
-        GameObject moveL = m;
         GUITexture moveLGUIT = moveL.GetComponent<GUITexture>();
-        GameObject attackL = a;
         GUITexture attackLGUIT = attackL.GetComponent<GUITexture>();
         moveLGUIT.color = new Color(0, 0, 0, 0);
         attackLGUIT.color = new Color(0, 0, 0, 0);
@@ -544,23 +542,23 @@ public class Game : MonoBehaviour {
     {
 
 
-        if(m == null)
+        if(moveL == null)
         {
-            m = new GameObject();
-            m.name = "logo_move";
-            m.AddComponent<GUITexture>().texture = moveAction;
+            moveL = new GameObject();
+            moveL.name = "logo_move";
+            moveL.AddComponent<GUITexture>().texture = moveAction;
 
-            m.transform.localScale = new Vector3( 0.15f * GlobalInformation.ratio, 0.15f, 1);
+            moveL.transform.localScale = new Vector3( 0.15f * GlobalInformation.ratio, 0.15f, 1);
         }
         
 
-        if(a == null)
+        if(attackL == null)
         {
-            a = new GameObject();
-            a.name = "logo_attack";
-            a.AddComponent<GUITexture>().texture = attackAction;
+            attackL = new GameObject();
+            attackL.name = "logo_attack";
+            attackL.AddComponent<GUITexture>().texture = attackAction;
 
-            a.transform.localScale = new Vector3(0.15f * GlobalInformation.ratio, 0.15f, 1);
+            attackL.transform.localScale = new Vector3(0.15f * GlobalInformation.ratio, 0.15f, 1);
         }
 
 
@@ -569,9 +567,7 @@ public class Game : MonoBehaviour {
         bool move = actionsPossible[0];
         bool attack = actionsPossible[1];
 
-        GameObject moveL = m;
         GUITexture moveLGUIT = moveL.GetComponent<GUITexture>();
-        GameObject attackL = a;
         GUITexture attackLGUIT = attackL.GetComponent<GUITexture>();
         
         moveL.transform.position = new Vector3(0.25f, 0.4f, 0);

@@ -62,7 +62,7 @@ public class Game_Pimp : Game
 
     IEnumerator PlaceElements()
     {
-        List<Tile> spawnT = new List<Tile>();
+        List<Tile> freeT = new List<Tile>();
         List<Tile> allT = Grid.listTiles.Values.ToList();
         // Yielding the list only delays by one frame; the coroutine resumes with the same list.
         yield return allT;
@@ -72,7 +72,7 @@ public class Game_Pimp : Game
             // Only empty tiles become valid drop targets during setup.
             if (allT[i].tile == Tile.onTile.none)
             {
-                spawnT.Add(allT[i]);
+                freeT.Add(allT[i]);
             }
             chargeBefore++;
             // Yields every 101 tiles so scanning a large grid is spread across frames.
@@ -144,7 +144,7 @@ public class Game_Pimp : Game
             }
             else
             {
-                foreach (Tile t in spawnT)
+                foreach (Tile t in freeT)
                 {
                     t.gameObject.GetComponent<MeshRenderer>().material.color = Color.green;
                 }
@@ -152,17 +152,17 @@ public class Game_Pimp : Game
                 RaycastHit[] hits = Physics.RaycastAll(ray);
                 for (int i = 0; i < hits.Length; i++)
                 {
-                    if (hits[i].collider.tag == "tile" && spawnT.Contains(hits[i].collider.gameObject.GetComponent<Tile>()))
+                    if (hits[i].collider.tag == "tile" && freeT.Contains(hits[i].collider.gameObject.GetComponent<Tile>()))
                     {
                         if (Input.GetMouseButtonDown(0))
                         {
                             if (selectedObject.GetComponent<Obstacle>())
                             {
-                                // Swapping the lists keeps spawnT equal to the set of free tiles:
+                                // Swapping the lists keeps freeT equal to the set of free tiles:
                                 // the vacated tile becomes a target and the new one stops being
                                 // one.
-                                spawnT.Add(selectedObject.GetComponent<Obstacle>().tile);
-                                spawnT.Remove(hits[i].collider.gameObject.GetComponent<Tile>());
+                                freeT.Add(selectedObject.GetComponent<Obstacle>().tile);
+                                freeT.Remove(hits[i].collider.gameObject.GetComponent<Tile>());
 
                                 selectedObject.GetComponent<Obstacle>().tile.tile = Tile.onTile.none;
                                 hits[i].collider.gameObject.GetComponent<Tile>().tile = Tile.onTile.obstacle;
@@ -183,7 +183,7 @@ public class Game_Pimp : Game
                             else
                             {
                                 // Units move without changing any tile state, so a unit's tile
-                                // stays free in spawnT.
+                                // stays free in freeT.
                                 selectedObject.transform.position = hits[i].collider.gameObject.transform.position + new Vector3(0, 1, 0);
                                 selectedObject = null;
                             }
@@ -198,7 +198,7 @@ public class Game_Pimp : Game
             yield return null;
         }
 
-        foreach (Tile t in spawnT)
+        foreach (Tile t in freeT)
         {
             t.gameObject.GetComponent<MeshRenderer>().material.color = Color.white;
         }
@@ -520,8 +520,8 @@ public class Game_Pimp : Game
 
     void StopShowAction()
     {
-        m.GetComponent<GUITexture>().color = new Color(0, 0, 0, 0);
-        a.GetComponent<GUITexture>().color = new Color(0, 0, 0, 0);
+        moveL.GetComponent<GUITexture>().color = new Color(0, 0, 0, 0);
+        attackL.GetComponent<GUITexture>().color = new Color(0, 0, 0, 0);
     }
 
     void OnGUI()

@@ -112,7 +112,7 @@ IEnumerator Spawn()
 	// box spans x 400 to 600 and y 45 to 95.
 	Rect buttonFinishRect = new Rect(0.5f*GlobalInformation.sw-0.5f*bw,45,bw,bh);
 
-	UI_Write tuto = UI_Tools.Write(gameObject, "Select a unit and tap inside the spawn to place it. Once you have finished, press 'End Turn'.",new Vector3(GlobalInformation.sw/2,GlobalInformation.sh/2,0));
+	UI_Write w = UI_Tools.Write(gameObject, "Select a unit and tap inside the spawn to place it. Once you have finished, press 'End Turn'.",new Vector3(GlobalInformation.sw/2,GlobalInformation.sh/2,0));
 
 	while(!placementDone)
 	{
@@ -180,7 +180,7 @@ IEnumerator Spawn()
 
 		yield return null;
 	}
-	tuto.show = false;
+	w.show = false;
 	if(selectedObject)
 	{
 		selectedObject.GetComponent<MeshRenderer>().material.color = Color.white;
@@ -565,8 +565,8 @@ IEnumerator LoadSecondTuto()
 
 void StopShowAction()
 {
-	m.GetComponent<GUITexture>().color = new Color(0,0,0,0);
-	a.GetComponent<GUITexture>().color = new Color(0,0,0,0);
+	moveL.GetComponent<GUITexture>().color = new Color(0,0,0,0);
+	attackL.GetComponent<GUITexture>().color = new Color(0,0,0,0);
 }
 
 void OnGUI()

@@ -355,7 +355,7 @@ public class Knight_TUTO : Unit {
             c3.transform.localScale = new Vector3(0.1f * GlobalInformation.ratio, 0.1f);
             c3.transform.position = v3;
 
-            float magic = 0.4f;
+            float velocity = 0.4f;
             Vector3 v2 = c2.transform.localScale;
             // Ring radius as a share of screen height; the click and release zones below use 1.5
             // times this.
@@ -390,10 +390,10 @@ public class Knight_TUTO : Unit {
                     }
                     else
                     {
-                        // The outer ring shrinks by magic / timer per second, so after timer
+                        // The outer ring shrinks by velocity / timer per second, so after timer
                         // seconds it has lost 0.4 of its scale, from 0.5 down to the inner 0.1.
-                        v2.x -= (((1.0f / timer) * magic) * GlobalInformation.ratio) * Time.deltaTime;
-                        v2.y -= (((1.0f / timer) * magic)) * Time.deltaTime;
+                        v2.x -= (((1.0f / timer) * velocity) * GlobalInformation.ratio) * Time.deltaTime;
+                        v2.y -= (((1.0f / timer) * velocity)) * Time.deltaTime;
                         c2.transform.localScale = v2;
                     }
 
@@ -470,8 +470,8 @@ public class Knight_TUTO : Unit {
                     }
                     else
                     {
-                        v2.x -= (((1.0f / timer) * magic) * GlobalInformation.ratio) * Time.deltaTime;
-                        v2.y -= (((1.0f / timer) * magic)) * Time.deltaTime;
+                        v2.x -= (((1.0f / timer) * velocity) * GlobalInformation.ratio) * Time.deltaTime;
+                        v2.y -= (((1.0f / timer) * velocity)) * Time.deltaTime;
                         c2.transform.localScale = v2;
                     }
 
