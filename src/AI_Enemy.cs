@@ -170,7 +170,7 @@ public class AI_Enemy : MonoBehaviour
 					int nearNb = 100;
 					
 					Tile et = e.GetComponent<Unit>().tile;
-					int j=0; while(j < player.Count)
+					for(int j = 0; j < player.Count; j++)
 					{
 						Tile pt = player[j].GetComponent<Unit>().tile;
 						int d = HexagonalGrid.GetDistance(et, pt);
@@ -179,7 +179,6 @@ public class AI_Enemy : MonoBehaviour
 							nearNb = d;
 							nearestP = j;
 						}
-						++j;
 					}
 					
 					//Look for nearest tile (to nearest player) who can move (not on an obstacle)
@@ -190,7 +189,7 @@ public class AI_Enemy : MonoBehaviour
 					int nearestT = 0;
 					int nearTNb = 100;
 					
-					int k=0; while(k < r.Count)
+					for(int k = 0; k < r.Count; k++)
 					{
 						int d = HexagonalGrid.GetDistance(r[k], nearestPT);
 						if(d != 0 && d < nearTNb)
@@ -198,7 +197,6 @@ public class AI_Enemy : MonoBehaviour
 							nearTNb = d;
 							nearestT = k;
 						}
-						++k;
 					}
 					
 					GameObject nearestTile = null;

@@ -194,40 +194,12 @@ public class Assassin : Unit {
 		
 		List<Vector3> pos = new List<Vector3>();
 		
-		// Each branch does the same thing: draw without replacement, so the five markers take the
-		// five positions in random order.
+		// Draws without replacement, so the five markers take the five positions in random order.
 		for(int i=0;i<5;i++)
 		{
-			if(i == 1)
-			{
-				int index = Random.Range(0, v.Count);
-				pos.Add(v[index]);
-				v.RemoveAt(index);
-			}
-			else if(i == 2)
-			{
-				int index = Random.Range(0, v.Count);
-				pos.Add(v[index]);
-				v.RemoveAt(index);
-			}
-			else if(i == 3)
-			{
-				int index = Random.Range(0, v.Count);
-				pos.Add(v[index]);
-				v.RemoveAt(index);
-			}
-			else if(i == 4)
-			{
-				int index = Random.Range(0, v.Count);
-				pos.Add(v[index]);
-				v.RemoveAt(index);
-			}
-			else if(i == 0)
-			{
-				int index = Random.Range(0, v.Count);
-				pos.Add(v[index]);
-				v.RemoveAt(index);
-			}
+			int index = Random.Range(0, v.Count);
+			pos.Add(v[index]);
+			v.RemoveAt(index);
 		}
 		
 		c1.transform.position = pos[0];

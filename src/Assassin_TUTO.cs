@@ -173,33 +173,9 @@ public class Assassin_TUTO : Unit {
 		for (int i = 0; i < 5; i++)
 		{
 			int index = Random.Range (0, v.Count);
-			if (i == 1)
-			{
-				pos.Add (v [index]);
-				v.RemoveAt(index);
-			}
-			else if (i == 2)
-			{
-				pos.Add (v [index]);
-				v.RemoveAt(index);
-			}
-			else if (i == 3)
-			{
-				pos.Add (v [index]);
-				v.RemoveAt(index);
-			}
-			else if (i == 4)
-			{
-				pos.Add (v [index]);
-				v.RemoveAt(index);
-			}
-			else if (i == 0)
-			{
-				pos.Add (v [index]);
-				v.RemoveAt (index);
-			}
+			pos.Add (v [index]);
+			v.RemoveAt (index);
 		}
-
 
 
 

@@ -74,8 +74,7 @@ public class Knight : Unit
                 RaycastHit[] hits;
                 //cast a ray a collect all objects that the ray interacts with
                 hits = Physics.RaycastAll(ray);
-                int i = 0;
-                while (i < hits.Length)
+                for (int i = 0; i < hits.Length; i++)
                 {
                     // The knight's own tile is skipped so it can never be picked as a target.
                     if (hits[i].collider.tag == "tile" && hits[i].collider.gameObject.GetComponent<Tile>() != tile)
@@ -92,7 +91,6 @@ public class Knight : Unit
                         }
 
                     }
-                    i++;
                 }
 
                 if (Input.GetMouseButtonDown(0))
@@ -168,8 +166,7 @@ public class Knight : Unit
                 //cast a ray a collect all objects that the ray interacts with
                 hits = Physics.RaycastAll(ray);
                 moveSelected = null;
-                int i = 0;
-                while (i < hits.Length)
+                for (int i = 0; i < hits.Length; i++)
                 {
                     if (hits[i].collider.tag == "tile" && hits[i].collider.gameObject.GetComponent<Tile>() != tile)
                     {
@@ -183,7 +180,6 @@ public class Knight : Unit
                     // Reset on every hit that is not a valid tile, so the selection holds only
                     // while the cursor is over a highlighted tile this frame.
                     moveSelected = null;
-                    i++;
                 }
 
                 if (Input.GetMouseButtonDown(0))
@@ -281,8 +277,7 @@ public class Knight : Unit
         associatedTex.enabled = false;
 
 
-        int i = 0;
-        while (i < nbSlash)
+        for (int i = 0; i < nbSlash; i++)
         {
             medTex.enabled = true;
             smallTex.enabled = true;
@@ -442,7 +437,6 @@ public class Knight : Unit
             medTex.enabled = false;
             // Short pause between slashes so rounds don't run into each other.
             yield return new WaitForSeconds(0.5f);
-            i++;
         }
         if (fail)
         {
