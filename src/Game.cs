@@ -128,10 +128,10 @@ public class Game : MonoBehaviour {
         GameObject buttonFinish = new GameObject();
         GUITexture buttonFT = buttonFinish.AddComponent<GUITexture>();
         buttonFT.texture = buttonEndTurn;
-        buttonFinish.transform.localScale = new Vector3(200 / GlobalInformation.sw, 50 / GlobalInformation.sh, 1);
         float bw = 200;
         float bh = 50;
-        buttonFinish.transform.position = new Vector3(0.5f, 1 - 50 / GlobalInformation.sh - 20 / GlobalInformation.sh, 0);
+        buttonFinish.transform.localScale = new Vector3(bw / GlobalInformation.sw, bh / GlobalInformation.sh, 1);
+        buttonFinish.transform.position = new Vector3(0.5f, 1 - bh / GlobalInformation.sh - 20 / GlobalInformation.sh, 0);
         Rect buttonFinishRect = new Rect(0.5f * GlobalInformation.sw - 0.5f * bw, 45, bw, bh);
 
         while (placementDone == false)
@@ -293,10 +293,10 @@ public class Game : MonoBehaviour {
         GameObject buttonFinish = new GameObject();
         GUITexture buttonFT = buttonFinish.AddComponent<GUITexture>();
         buttonFT.texture = buttonEndTurn;
-        buttonFinish.transform.localScale = new Vector3(200/GlobalInformation.sw, 50/GlobalInformation.sh,1);
         float bw = 200;
         float bh = 50;
-        buttonFinish.transform.position = new Vector3(0.5f, 1- 50/GlobalInformation.sh - 20/GlobalInformation.sh, 0);
+        buttonFinish.transform.localScale = new Vector3(bw/GlobalInformation.sw, bh/GlobalInformation.sh,1);
+        buttonFinish.transform.position = new Vector3(0.5f, 1- bh/GlobalInformation.sh - 20/GlobalInformation.sh, 0);
         Rect buttonFinishRect = new Rect(0.5f* GlobalInformation.sw - 0.5f * bw,45,bw,bh);
         
 

@@ -91,12 +91,12 @@ public class Game_Pimp : Game
         GameObject buttonFinish = new GameObject();
         GUITexture buttonFT = buttonFinish.AddComponent<GUITexture>();
         buttonFT.texture = buttonTest;
-        buttonFinish.transform.localScale = new Vector3(200 / GlobalInformation.sw, 50 / GlobalInformation.sh, 1f);
         float bw = 200;
         float bh = 50;
+        buttonFinish.transform.localScale = new Vector3(bw / GlobalInformation.sw, bh / GlobalInformation.sh, 1f);
         // Button centre is placed 70 pixels below the top in viewport units; e.g. with sh = 700
         // the y is 1 - 0.1 = 0.9.
-        buttonFinish.transform.position = new Vector3(0.5f, 1 - 50 / GlobalInformation.sh - 20 / GlobalInformation.sh, 0);
+        buttonFinish.transform.position = new Vector3(0.5f, 1 - bh / GlobalInformation.sh - 20 / GlobalInformation.sh, 0);
         // The hit rect is in top-left-origin pixels, matching the flipped y used in the Contains
         // test below.
         Rect buttonFinishRect = new Rect(0.5f * GlobalInformation.sw - bw * 0.5f, 45, bw, bh);
@@ -356,10 +356,10 @@ public class Game_Pimp : Game
         GameObject buttonFinish = new GameObject();
         GUITexture buttonFT = buttonFinish.AddComponent<GUITexture>();
         buttonFT.texture = buttonEndTurn;
-        buttonFinish.transform.localScale = new Vector3(200 / GlobalInformation.sw, 50 / GlobalInformation.sh, 1f);
         float bw = 200;
         float bh = 50;
-        buttonFinish.transform.position = new Vector3(0.5f, 1 - 50 / GlobalInformation.sh - 20 / GlobalInformation.sh, 0);
+        buttonFinish.transform.localScale = new Vector3(bw / GlobalInformation.sw, bh / GlobalInformation.sh, 1f);
+        buttonFinish.transform.position = new Vector3(0.5f, 1 - bh / GlobalInformation.sh - 20 / GlobalInformation.sh, 0);
         // Same screen geometry as the setup Finish button.
         Rect buttonFinishRect = new Rect(0.5f * GlobalInformation.sw - bw * 0.5f, 45, bw, bh);
         while (!turnOver)

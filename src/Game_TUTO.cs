@@ -103,10 +103,10 @@ IEnumerator Spawn()
 	GUITexture buttonFT = buttonFinish.AddComponent<GUITexture>();
 	buttonFT.texture = buttonEndTurn;
 	
-	buttonFinish.transform.localScale = new Vector3(200/GlobalInformation.sw,50/GlobalInformation.sh,1);
 	float bw = 200;
 	float bh = 50;
-	buttonFinish.transform.position = new Vector3(0.5f,1-50/GlobalInformation.sh-20/GlobalInformation.sh,0);
+	buttonFinish.transform.localScale = new Vector3(bw/GlobalInformation.sw,bh/GlobalInformation.sh,1);
+	buttonFinish.transform.position = new Vector3(0.5f,1-bh/GlobalInformation.sh-20/GlobalInformation.sh,0);
 	// The hit rectangle is in screen pixels with y measured from the top. The mouse test below
 	// flips GlobalInformation.mousePosition.y to match. For example, on a 1000 px wide screen the
 	// box spans x 400 to 600 and y 45 to 95.
@@ -316,10 +316,10 @@ IEnumerator StartPlayerTurn()
 	GUITexture buttonFT = buttonFinish.AddComponent<GUITexture>();
 	buttonFT.texture = buttonEndTurn;
 	
-	buttonFinish.transform.localScale = new Vector3(200/GlobalInformation.sw,50/GlobalInformation.sh,1);
 	float bw = 200;
 	float bh = 50;
-	buttonFinish.transform.position = new Vector3(0.5f,1-50/GlobalInformation.sh-20/GlobalInformation.sh,0);
+	buttonFinish.transform.localScale = new Vector3(bw/GlobalInformation.sw,bh/GlobalInformation.sh,1);
+	buttonFinish.transform.position = new Vector3(0.5f,1-bh/GlobalInformation.sh-20/GlobalInformation.sh,0);
 	Rect buttonFinishRect = new Rect(0.5f*GlobalInformation.sw-0.5f*bw,45,bw,bh);
 	if(!tuto)
 	{
