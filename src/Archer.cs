@@ -17,10 +17,6 @@ public class Archer : Unit {
 		bool cancel = false;
 		
 		GameObject circle2 = (GameObject)Instantiate(circle);
-		Vector3 pos = new Vector3();
-		pos.x = transform.position.x;
-		pos.z = transform.position.z;
-		pos.y = 0;
 		circle2.transform.position = transform.position + new Vector3(0,1,0);
 		
 		yield return null;
@@ -384,7 +380,6 @@ public class Archer : Unit {
 		Vector3 lookAt = new Vector3(o.transform.position.x,transform.position.y,o.transform.position.z);
 		transform.LookAt(lookAt);
 		
-		List <Vector3> arrowPoints = new List<Vector3>();
 		GameObject targetHit = null;
 		
 		Vector3 targetPos = o.transform.position;
@@ -394,7 +389,7 @@ public class Archer : Unit {
 		Vector3 p2 = new Vector3(0,5,0) + Vector3.Lerp (p0,targetPos,0.6f);
 		Vector3 p3 = targetPos;
 		
-		arrowPoints = DrawBezierCurve(p0,p1,p2,p3,20);
+		List <Vector3> arrowPoints = DrawBezierCurve(p0,p1,p2,p3,20);
 		
 		for(int i = 0; i <arrowPoints.Count; i++){
 			if(i+1<arrowPoints.Count){

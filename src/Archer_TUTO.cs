@@ -34,7 +34,6 @@ public class Archer_TUTO : Unit
 
 		GameObject c1 = (GameObject)Instantiate(circle);
 
-		Vector3 pos = new Vector3(transform.position.x, 0, transform.position.z);
 		c1.transform.position = transform.position + new Vector3(0,0.5f,0);
 
 		// Skips the frame of the click that started the attack so that same press is not read as
@@ -518,7 +517,6 @@ public class Archer_TUTO : Unit
 		Vector3 lookAt = new Vector3(o.transform.position.x, transform.position.y, o.transform.position.z);
 		transform.LookAt(lookAt);
 
-		List<Vector3> arrowPoints = new List<Vector3>();
 		
 		GameObject targetHit = null;
 
@@ -531,7 +529,7 @@ public class Archer_TUTO : Unit
 		Vector3 p2 = new Vector3(0, 5, 0) + Vector3.Lerp(p0,tPos,0.6f);
 		Vector3 p3 = tPos;
 		
-		arrowPoints = DrawBezierCurve(p0,p1,p2,p3, 20);
+		List<Vector3> arrowPoints = DrawBezierCurve(p0,p1,p2,p3, 20);
 		
 		for (int i = 0; i < arrowPoints.Count; i++)
 		{

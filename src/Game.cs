@@ -286,8 +286,6 @@ public class Game : MonoBehaviour {
         int step = 0;
         GameObject unitSelected = null;
 
-        // Flipping the flag off and then on leaves it on; the camera is free when the turn starts.
-        CameraMove.moveCam = false;
         CameraMove.moveCam = true;
 
         GameObject buttonFinish = new GameObject();

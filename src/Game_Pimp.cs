@@ -349,9 +349,6 @@ public class Game_Pimp : Game
         bool turnOver = false;
         int step = 0;
         GameObject unitSelected = null;
-        // Setting false then true forces the camera flag to end up enabled whatever its previous
-        // value.
-        CameraMove.moveCam = false;
         CameraMove.moveCam = true;
         GameObject buttonFinish = new GameObject();
         GUITexture buttonFT = buttonFinish.AddComponent<GUITexture>();
